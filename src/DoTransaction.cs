@@ -1,0 +1,8 @@
+using Xamarin.Forms;
+
+namespace SmartAccount
+{
+    public partial class DoTransaction : ContentPage
+    {
+    }
+}

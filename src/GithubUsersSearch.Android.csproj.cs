@@ -1,0 +1,5 @@
+using static Xamarin.Forms.Binding;
+
+namespace SmartAccount
+{
+}

@@ -1,0 +1,5 @@
+using static SmartAccount.SplashFragment;
+
+namespace SmartAccount
+{
+}
