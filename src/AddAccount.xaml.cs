@@ -1,4 +1,3 @@
-using Plugin.CurrentActivity;
 using Rg.Plugins.Popup.Services;
 using SmartAccount.Call;
 using SmartAccount.Models;
@@ -7,6 +6,7 @@ using System.Linq;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
+using Region = SmartAccount.Models.Region;
 
 
 namespace SmartAccount

@@ -153,12 +153,12 @@ public partial class AddTranPage : ContentPage
                         return;
                     }
                     
-                    string result = e.NewTextValue[(e.NewTextValue.IndexOf("/") + 1)..];
+                    string result = e.NewTextValue.Substring(e.NewTextValue.IndexOf("/") + 1);
                     
                     // A space straight after "/" ends the shortcut. The last character is dropped,
                     // and setting Text raises this handler again. result is never null here, since
                     // the slice gives at least an empty string.
-                    if (result?[..1] == " ")
+                    if (result?.Substring(0, 1) == " ")
                     {
                         _Note.Text = e.NewTextValue.Remove(e.NewTextValue.Length-1);
                         return;

@@ -17,14 +17,14 @@ namespace SmartAccount {
         /// Suggestion lists are added last so they draw above the rows they overlap.
         /// </summary>
         private void InitializeComponent() {
-            Title = lang.Tran;
+            Title = Models.lang.Tran;
             Resources.Add("GroupName", new global::SmartAccount.Behavior.GroupName());
 
             // MenuItem: report
             var reportItem = new ToolbarItem {
                 Name = "MenuItem3",
                 Order = ToolbarItemOrder.Primary,
-                Text = lang.Rprt,
+                Text = Models.lang.Rprt,
                 Priority = 0
             };
             reportItem.Activated += Report;
@@ -76,7 +76,7 @@ namespace SmartAccount {
             AccNameList = new Entry {
                 StyleId = "AccNameList",
                 HorizontalTextAlignment = TextAlignment.Center,
-                Placeholder = lang.Name
+                Placeholder = Models.lang.Name
             };
             Grid.SetRow(AccNameList, 0);
             Grid.SetColumnSpan(AccNameList, 2);
@@ -92,7 +92,7 @@ namespace SmartAccount {
                 HorizontalOptions = LayoutOptions.Start,
                 Padding = new Thickness(0, 10, 0, 0),
                 TextColor = Color.Black,
-                Text = lang.noCash
+                Text = Models.lang.noCash
             };
             Grid.SetRow(LType, 0);
             Grid.SetColumn(LType, 2);
@@ -121,7 +121,7 @@ namespace SmartAccount {
             // Picker currency
             pickOfCUR = new Picker {
                 StyleId = "pickOfCUR",
-                Title = lang._chCur,
+                Title = Models.lang._chCur,
                 IsVisible = true,
                 TranslationY = -40000,
                 HorizontalOptions = LayoutOptions.End,
@@ -136,7 +136,7 @@ namespace SmartAccount {
                 StyleId = "pickOfTrType",
                 IsVisible = true,
                 TranslationY = -40000,
-                Title = lang._trType,
+                Title = Models.lang._trType,
                 ItemDisplayBinding = new Binding("Tran_Type"),
                 BackgroundColor = Color.FromRgb(190, 75, 71)
             };
@@ -215,7 +215,7 @@ namespace SmartAccount {
                 Padding = 2,
                 TextColor = Color.White,
                 Margin = new Thickness(10, 5, 0, 5),
-                Text = lang._trType,
+                Text = Models.lang._trType,
                 HeightRequest = 35,
                 BackgroundColor = Color.FromRgb(190, 75, 71)
             };
@@ -246,7 +246,7 @@ namespace SmartAccount {
             // entry amount
             _Amnt = new MyEntery {
                 StyleId = "_Amnt",
-                Placeholder = lang.Amount,
+                Placeholder = Models.lang.Amount,
                 PlaceholderColor = Color.Gray,
                 HorizontalTextAlignment = TextAlignment.Center,
                 Margin = new Thickness(0, 0, 1, 0),
@@ -275,7 +275,7 @@ namespace SmartAccount {
                 StyleId = "_Note",
                 PlaceholderColor = Color.Gray,
                 HorizontalTextAlignment = TextAlignment.Center,
-                Placeholder = lang._details
+                Placeholder = Models.lang._details
             };
             _Note.TextChanged += Detail_TextChanged;
             Grid.SetRow(_Note, 1);
@@ -298,7 +298,7 @@ namespace SmartAccount {
             // credit
             btn1 = new MyButton {
                 StyleId = "btn1",
-                Text = lang.Credit,
+                Text = Models.lang.Credit,
                 ContentLayout = new Button.ButtonContentLayout(Button.ButtonContentLayout.ImagePosition.Left, 0),
                 Style = (Style)Application.Current.Resources["ButtonStyle"],
                 ImageSource = "Up.png"
@@ -309,7 +309,7 @@ namespace SmartAccount {
             // debit
             btn2 = new MyButton {
                 StyleId = "btn2",
-                Text = lang.Debit,
+                Text = Models.lang.Debit,
                 ContentLayout = new Button.ButtonContentLayout(Button.ButtonContentLayout.ImagePosition.Left, 0),
                 Style = (Style)Application.Current.Resources["ButtonStyle"],
                 ImageSource = "Down.png"

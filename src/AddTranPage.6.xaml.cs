@@ -5,7 +5,6 @@ using Xamarin.Forms;
 using Xamarin.Essentials;
 using SmartAccount.CustomControls;
 using SmartAccount.Models;
-using SmartAccount.DataAccess;
 using Xamarin.Forms.Xaml;
 
 namespace SmartAccount

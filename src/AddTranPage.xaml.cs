@@ -4,7 +4,6 @@ using SmartAccount.Call;
 using SmartAccount.Models;
 using SmartAccount.Sender;
 using SmartAccount.Setting;
-using SmartAccount.Languages;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

@@ -3,7 +3,6 @@ using Xamarin.Forms.Xaml;
 
 namespace SmartAccount
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class DisplayExcelPage : ContentPage
     {
         /// <summary>

@@ -381,70 +381,7 @@ namespace SmartAccount
                 {
                     Children = { headerFrame }
                 },
-                ItemTemplate = new DataTemplate(() =>
-                {
-                    Grid grid = new Grid
-                    {
-                        BackgroundColor = Color.Yellow,
-                        ColumnSpacing = 2,
-                        RowDefinitions =
-                                {
-                                    new RowDefinition { Height = new GridLength(1, GridUnitType.Auto) },
-                                },
-                        ColumnDefinitions =
-                                {
-                                    new ColumnDefinition { Width = new GridLength(1, GridUnitType.Star) },
-                                    new ColumnDefinition { Width = new GridLength(1, GridUnitType.Star) },
-                                    new ColumnDefinition { Width = new GridLength(1, GridUnitType.Star) },
-                                    new ColumnDefinition { Width = new GridLength(1, GridUnitType.Star) },
-                                    new ColumnDefinition { Width = new GridLength(1, GridUnitType.Star) }
-
-                                },
-                    };
-                    grid.SetBinding(VisualElement.FlowDirectionProperty, new Binding("BindingContext.ExcelDirection", source: this));
-                    var Acc_No = new Label
-                    {
-                        HorizontalOptions = LayoutOptions.CenterAndExpand,
-                        FontAttributes = FontAttributes.Bold,
-                        FontSize = 15,
-
-                        TextColor = Color.Black,
-                        Padding = new Thickness(0, 5, 0, 5)
-                    };
-                    Acc_No.SetBinding(Label.TextProperty, "Acc_No");
-                    var DEBIT = new Label
-                    {
-                        HorizontalOptions = LayoutOptions.Center,
-                        FontAttributes = FontAttributes.Bold,
-                        FontSize = 15,
-                        TextColor = Color.Red,
-                        Padding = new Thickness(0, 5, 0, 5)
-                    };
-                    DEBIT.SetBinding(Label.TextProperty, new Binding { StringFormat = App.AmtFormat, Path = "TotalDebit" });
-                    var CREDIT = new Label
-                    {
-                        HorizontalOptions = LayoutOptions.Center,
-                        FontAttributes = FontAttributes.Bold,
-                        FontSize = 15,
-                        TextColor = Color.Green,
-                        Padding = new Thickness(0, 5, 0, 5)
-                    };
-                    CREDIT.SetBinding(Label.TextProperty, new Binding { StringFormat = App.AmtFormat, Path = "TotalCredit" });
-                    var Desc = new Label
-                    {
-                        HorizontalOptions = LayoutOptions.EndAndExpand,
-                        FontAttributes = FontAttributes.Bold,
-                        FontSize = 15,
-                        TextColor = Color.Black,
-                        Padding = new Thickness(0, 5, 0, 5)
-                    };
-                    grid.Children.Add(Acc_No, 1, 0);
-                    grid.Children.Add(DEBIT, 2, 0);
-                    grid.Children.Add(CREDIT, 3, 0);
-
-                    grid.Children.Add(Desc, 4, 0);
-                    return new ViewCell { View = grid };
-                }),
+                ItemTemplate = CreateEntryTemplate(),
                 Footer = footerGrid
             };
             listView.SetBinding(VisualElement.FlowDirectionProperty, new Binding("BindingContext.ExcelDirection", source: this));

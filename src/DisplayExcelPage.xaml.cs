@@ -9,7 +9,6 @@ using Xamarin.Forms.Xaml;
 using SQLiteNetExtensions.Extensions;
 using SQLiteNetExtensionsAsync.Extensions;
 using SmartAccount.Models;
-using static SmartAccount.ExcelDataPage;
 using System.Linq;
 using SmartAccount._Calc;
 using SmartAccount.Services;

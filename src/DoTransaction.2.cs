@@ -46,7 +46,7 @@ namespace SmartAccount {
         /// <summary>
         /// Builds the list row for one transaction: note, credit, debit, date and an edit icon.
         /// </summary>
-        private static global::Xamarin.Forms.ViewCell CreateTransactionCell() {
+        internal static global::Xamarin.Forms.ViewCell CreateTransactionCell() {
             // The method is static and builds fresh views on every call, so no row shares a view
             // instance with another.
             var grid = new global::Xamarin.Forms.Grid { ColumnSpacing = 2 };

@@ -114,6 +114,7 @@ namespace SmartAccount
         public DoTransaction(Object _currncy0, int userid)
         {
             InitializeComponent();
+            list.ItemTemplate = new DataTemplate(CreateTransactionCell);
             // Marks the first appearance, which the load code uses to tell a fresh page from a
             // return.
             IsFirstLogin = true;

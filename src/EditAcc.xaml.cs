@@ -3,8 +3,6 @@ using Rg.Plugins.Popup.Services;
 using SmartAccount.Models;
 using SmartAccount.Sender;
 using SmartAccount.Setting;
-using SmartAccount.Thems;
-using Spire.Xls.Core;
 using SQLite;
 using SQLiteNetExtensionsAsync.Extensions;
 using System;
@@ -15,6 +13,7 @@ using System.Threading.Tasks;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
+using Region = SmartAccount.Models.Region;
 
 namespace SmartAccount
 {

@@ -12,7 +12,6 @@ using Xamarin.Forms.Xaml;
 
 namespace SmartAccount
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class EditTran : PopupPage
     {
         public EditTran()
@@ -47,7 +46,7 @@ namespace SmartAccount
             {
                 IsVisible = true,
                 TranslationY = -40000d,
-                Title = lang._trType,
+                Title = Models.lang._trType,
                 ItemDisplayBinding = new Binding("Tran_Type")
             };
             Grid.SetColumn(pickOfUType, 1);
@@ -58,7 +57,7 @@ namespace SmartAccount
             {
                 IsVisible = true,
                 TranslationY = -40000d,
-                Title = lang.picSource,
+                Title = Models.lang.picSource,
                 HorizontalOptions = LayoutOptions.End,
                 ItemDisplayBinding = new Binding("name"),
                 BackgroundColor = Color.White
@@ -83,7 +82,7 @@ namespace SmartAccount
                 Padding = new Thickness(1d),
                 TextColor = Color.White,
                 HorizontalOptions = LayoutOptions.FillAndExpand,
-                Text = lang._trType,
+                Text = Models.lang._trType,
                 HeightRequest = 25d,
                 Margin = new Thickness(0d),
                 BackgroundColor = new Color(0.7450980544090271, 0.29411765933036804, 0.27843138575553894, 1d)
@@ -112,7 +111,7 @@ namespace SmartAccount
             detailGrid.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
             detailGrid.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
 
-            lbl1 = new Label { HorizontalOptions = LayoutOptions.Center, Text = lang.Debit, Style = textStyleHead };
+            lbl1 = new Label { HorizontalOptions = LayoutOptions.Center, Text = Models.lang.Debit, Style = textStyleHead };
             Grid.SetRow(lbl1, 0);
             Grid.SetColumn(lbl1, 0);
             detailGrid.Children.Add(lbl1);
@@ -132,7 +131,7 @@ namespace SmartAccount
             _AmntD.Behaviors.Add(new NumericValidationBehavior());
             detailGrid.Children.Add(_AmntD);
 
-            lbl2 = new Label { HorizontalOptions = LayoutOptions.Center, Text = lang.Credit, Style = textStyleHead };
+            lbl2 = new Label { HorizontalOptions = LayoutOptions.Center, Text = Models.lang.Credit, Style = textStyleHead };
             Grid.SetRow(lbl2, 1);
             Grid.SetColumn(lbl2, 0);
             detailGrid.Children.Add(lbl2);
@@ -152,7 +151,7 @@ namespace SmartAccount
             _AmntC.Behaviors.Add(new NumericValidationBehavior());
             detailGrid.Children.Add(_AmntC);
 
-            lbl3 = new Label { HorizontalOptions = LayoutOptions.Center, Text = lang.Date, Style = textStyleHead };
+            lbl3 = new Label { HorizontalOptions = LayoutOptions.Center, Text = Models.lang.Date, Style = textStyleHead };
             Grid.SetRow(lbl3, 2);
             Grid.SetColumn(lbl3, 0);
             detailGrid.Children.Add(lbl3);
@@ -175,7 +174,7 @@ namespace SmartAccount
                 PlaceholderColor = Color.Gray,
                 HorizontalOptions = LayoutOptions.FillAndExpand,
                 HorizontalTextAlignment = TextAlignment.Center,
-                Placeholder = lang.Details
+                Placeholder = Models.lang.Details
             };
             _Note.TextChanged += Entry_TextChanged;
             _Note.SetBinding(Entry.TextProperty, new Binding("Note"));
@@ -192,16 +191,16 @@ namespace SmartAccount
             var buttonGrid = new Grid { Padding = new Thickness(5d, 0d, 5d, 0d) };
             Grid.SetRow(buttonGrid, 1);
 
-            btn1 = new MyButton { Text = lang.Save, HorizontalOptions = LayoutOptions.Center, Style = buttonStyle };
+            btn1 = new MyButton { Text = Models.lang.Save, HorizontalOptions = LayoutOptions.Center, Style = buttonStyle };
             Grid.SetRow(btn1, 0);
             Grid.SetColumn(btn1, 0);
-            btn1.Clicked += Update_Clicked;
+            btn1.Clicked += OnUpdate_Clicked;
             buttonGrid.Children.Add(btn1);
 
-            btn2 = new MyButton { Text = lang.Del, HorizontalOptions = LayoutOptions.Center, Style = buttonStyle };
+            btn2 = new MyButton { Text = Models.lang.Del, HorizontalOptions = LayoutOptions.Center, Style = buttonStyle };
             Grid.SetRow(btn2, 0);
             Grid.SetColumn(btn2, 1);
-            btn2.Clicked += Delete_Clicked;
+            btn2.Clicked += DelBtn_Clicked;
             buttonGrid.Children.Add(btn2);
 
             var shareButton = new MyButton { Image = "shareTR.png", HorizontalOptions = LayoutOptions.Center, Style = buttonStyle };
@@ -234,10 +233,7 @@ namespace SmartAccount
                 HorizontalOptions = LayoutOptions.FillAndExpand
             };
 
-            var itemTemplateLoader = new ListViewItemTemplate { root = this };
-            var itemTemplate = new DataTemplate(itemTemplateLoader.LoadDataTemplate);
-            itemTemplateLoader.parentValues = new object[] { itemTemplate, _ListView, mainGrid, outerStack, this };
-            _ListView.ItemTemplate = itemTemplate;
+            _ListView.ItemTemplate = NameItemTemplate;
 
             mainGrid.Children.Add(headerStack);
             mainGrid.Children.Add(buttonGrid);

@@ -9,7 +9,6 @@ using Rg.Plugins.Popup.Services;
 
 namespace SmartAccount
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class EditTran : Rg.Plugins.Popup.Pages.PopupPage
     {
         /// <summary>

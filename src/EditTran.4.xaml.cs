@@ -9,7 +9,6 @@ using Xamarin.Forms.Xaml;
 
 namespace SmartAccount
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class EditTran : PopupPage
     {
         private async void DelBtn_Clicked(System.Object sender, System.EventArgs e)

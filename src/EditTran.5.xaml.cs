@@ -4,7 +4,6 @@ using Xamarin.Forms.Xaml;
 
 namespace SmartAccount
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class EditTran : Rg.Plugins.Popup.Pages.PopupPage
     {
         #region Variables

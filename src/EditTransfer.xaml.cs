@@ -515,7 +515,7 @@ namespace SmartAccount
         {
             try
             {
-                string act = await DisplayActionSheet(App._resourceApp.GetString("Share"), App._resourceApp.GetString("Exit"), null,
+                string act = await DisplayActionSheet(App._resourceApp.GetString("share"), App._resourceApp.GetString("Exit"), null,
                      App._resourceApp.GetString("ShareAsText"),
                       App._resourceApp.GetString("ShareAsPdf"));
 

@@ -1,7 +1,6 @@
 using Rg.Plugins.Popup.Pages;
 using Rg.Plugins.Popup.Services;
 using SmartAccount.Call;
-using SmartAccount.Helpers;
 using SmartAccount.Models;
 using System;
 using System.Collections.Generic;

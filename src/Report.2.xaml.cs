@@ -5,14 +5,6 @@ using System.Text;
 using SmartAccount.Models;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using Xamarin.Forms.Platform.Android;
-using Android.App;
-using Plugin.CurrentActivity;
-using Android.OS;
-using Java.Net;
-using Android.Content;
-using Android.Content.PM;
-using AndroidX.Core.Content;
 using Xamarin.Essentials;
 using Plugin.Messaging;
 

@@ -6,9 +6,7 @@ using Xamarin.Forms;
 using Xamarin.Essentials;
 using Plugin.Messaging;
 using Spire.Xls;
-using SmartAccount.Resources;
 using SmartAccount.Models;
-using SmartAccount.PCLHelpers;
 
 namespace SmartAccount
 {

@@ -4,9 +4,9 @@ using System.Linq;
 using Xamarin.Forms;
 using Rg.Plugins.Popup.Services;
 using SmartAccount.Models;
-using SmartAccount.Pages;
 using SmartAccount.CustomControls;
 using Xamarin.Forms.Xaml;
+using Region = SmartAccount.Models.Region;
 
 namespace SmartAccount
 {

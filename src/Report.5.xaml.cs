@@ -214,7 +214,7 @@ namespace SmartAccount
 					return;
 				}
 				{
-					string action = await DisplayActionSheet(global::SmartAccount.App._resourceApp.GetString("Share"), global::SmartAccount.App._resourceApp.GetString("Exit"), null, global::SmartAccount.App._resourceApp.GetString("ShareAsText"), global::SmartAccount.App._resourceApp.GetString("ShareAsPdf"));
+					string action = await DisplayActionSheet(global::SmartAccount.App._resourceApp.GetString("share"), global::SmartAccount.App._resourceApp.GetString("Exit"), null, global::SmartAccount.App._resourceApp.GetString("ShareAsText"), global::SmartAccount.App._resourceApp.GetString("ShareAsPdf"));
 					string actionV5 = action;
 					if ((actionV5 == global::SmartAccount.App._resourceApp.GetString("ShareAsText")))
 					{

@@ -6,15 +6,10 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using SmartAccount.Models;
 using Rg.Plugins.Popup.Services;
-using SmartAccount.Pages;
-using SmartAccount.XamDataGrid;
 using System.Data;
 using Spire.Xls;
-using SmartAccount.DataStorage;
-using SmartAccount.Xls;
 using System.Net.NetworkInformation;
 using Xamarin.Essentials;
-using static SmartAccount.Telephonyfuncs_cls;
 
 namespace SmartAccount
 {

@@ -1,13 +1,9 @@
 using System;
 using Xamarin.Forms;
-using SmartAccount.Database;
 using SmartAccount.Models;
 using SmartAccount.Setting;
-using SmartAccount.Class;
 using Spire.Xls;
 using Rg.Plugins.Popup.Services;
-using SmartAccount.ViewModel;
-using SmartAccount.Rport;
 
 namespace SmartAccount
 {

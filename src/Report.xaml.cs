@@ -1,6 +1,5 @@
 using Rg.Plugins.Popup.Extensions;
 using SmartAccount.Models;
-using SmartAccount.PopupPages;
 using SmartAccount.Services;
 using System;
 using System.Collections.Generic;

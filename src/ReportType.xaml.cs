@@ -1,6 +1,5 @@
 using Rg.Plugins.Popup.Pages;
 using Rg.Plugins.Popup.Services;
-using SmartAccount.DataService;
 using SmartAccount.Models;
 using SmartAccount.Sender;
 using System;

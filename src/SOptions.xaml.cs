@@ -116,12 +116,12 @@ namespace SmartAccount
                 Settings.Cent = "2";
                 // Falls back to two decimals with thousands separators, so 1234.5 shows as
                 // 1,234.50.
-                App.AmtFormat = lang.amtFormat ?? "{0:#,#.00}";
+                App.AmtFormat = Models.lang.amtFormat ?? "{0:#,#.00}";
             }
             else
             {
                 Settings.Cent = "1";
-                App.AmtFormat = lang.amtFormat ?? "{0:#,#.00}";
+                App.AmtFormat = Models.lang.amtFormat ?? "{0:#,#.00}";
             }
         }
         void OnCheckedChangedF(object sender, CheckedChangedEventArgs e)
@@ -187,14 +187,14 @@ namespace SmartAccount
                 // With time shown, a value renders like 2024/03/05 3:07 PM; without it, like
                 // 2024/03/05. TimeFormat is a composite format with {0:...}, while RepTFormat is
                 // the bare pattern used in reports.
-                App.TimeFormat = lang.TimeFormat ?? "{0:yyyy/MM/dd h:mm tt}";
-                App.RepTFormat = lang.RepFormat ?? "yyyy/MM/dd h:mm tt";
+                App.TimeFormat = Models.lang.TimeFormat ?? "{0:yyyy/MM/dd h:mm tt}";
+                App.RepTFormat = Models.lang.RepFormat ?? "yyyy/MM/dd h:mm tt";
             }
             else
             {
                 Settings.OpTime = "1";
-                App.TimeFormat = lang.TimeFormat ?? "{0:yyyy/MM/dd}";
-                App.RepTFormat = lang.RepFormat ?? "yyyy/MM/dd";
+                App.TimeFormat = Models.lang.TimeFormat ?? "{0:yyyy/MM/dd}";
+                App.RepTFormat = Models.lang.RepFormat ?? "yyyy/MM/dd";
             }
         }
 

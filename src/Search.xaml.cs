@@ -5,7 +5,6 @@ using Rg.Plugins.Popup.Pages;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using System.Linq;
-using SmartAccount.DataBase;
 using SmartAccount.Models;
 
 namespace SmartAccount
@@ -15,7 +14,7 @@ namespace SmartAccount
     {
         Task<List<User>> UserList;
         List<User> _UserList;
-        public object UserSelected;
+        public User UserSelected;
         public event EventHandler SearchSucceeded;
         /// <summary>
         /// Raised only after UserSelected is set, so handlers can read it.
@@ -82,7 +81,7 @@ namespace SmartAccount
             {
                 try
                 {
-                    UserSelected = e.SelectedItem;
+                    UserSelected = (User)e.SelectedItem;
                     OnSearchDone();
                 }
                 catch { }

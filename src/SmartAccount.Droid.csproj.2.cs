@@ -1,4 +1,3 @@
-using static SmartAccount.SplashFragment;
 
 namespace SmartAccount
 {

@@ -7,6 +7,7 @@ using SmartAccount.Models;
 using System.Threading.Tasks;
 using Rg.Plugins.Popup.Services;
 using SmartAccount.Call;
+using Region = SmartAccount.Models.Region;
 
 namespace SmartAccount
 {

@@ -39,8 +39,8 @@ namespace SmartAccount
         /// <summary>
         /// Light and darker grey used for PDF table shading.
         /// </summary>
-        iTextSharp.text.Color myColor = iTextSharp.text.html.WebColors.GetRGBColor("#f2f2f2");
-        iTextSharp.text.Color myColor1 = iTextSharp.text.html.WebColors.GetRGBColor("#b6b6b6");
+        iTextSharp.text.BaseColor myColor = iTextSharp.text.html.WebColors.GetRgbColor("#f2f2f2");
+        iTextSharp.text.BaseColor myColor1 = iTextSharp.text.html.WebColors.GetRgbColor("#b6b6b6");
         public TotalReport()
         {
             InitializeComponent();

@@ -18,7 +18,7 @@ namespace SmartAccount
       var listColor = new Color(0.9176470637321472, 0.9176470637321472, 0.9176470637321472, 1.0);
 
       FlowDirection = GetDirection._GetDirectionD;
-      SetBinding(Page.TitleProperty, "Title");
+      this.SetBinding(Page.TitleProperty, "Title");
 
       var rootLayout = new StackLayout();
 
@@ -36,7 +36,7 @@ namespace SmartAccount
       });
       headerLayout.Children.Add(new Label
       {
-        Text = lang.Design,
+        Text = Models.lang.Design,
         HorizontalOptions = LayoutOptions.Center,
         FontSize = 14
       });
@@ -110,7 +110,7 @@ namespace SmartAccount
       };
       Grid.SetColumn(dateLayout, 0);
       var dateFormatted = new FormattedString();
-      dateFormatted.Spans.Add(new Span { Text = lang.Date });
+      dateFormatted.Spans.Add(new Span { Text = Models.lang.Date });
       dateFormatted.Spans.Add(new Span { Text = " : " });
       dateLayout.Children.Add(new Label
       {
@@ -138,7 +138,7 @@ namespace SmartAccount
       };
       Grid.SetColumn(numberLayout, 1);
       var numberFormatted = new FormattedString();
-      numberFormatted.Spans.Add(new Span { Text = lang.VNumber, FontSize = 14 });
+      numberFormatted.Spans.Add(new Span { Text = Models.lang.VNumber, FontSize = 14 });
       numberFormatted.Spans.Add(new Span { Text = " : " });
       numberLayout.Children.Add(new Label
       {
@@ -201,7 +201,7 @@ namespace SmartAccount
       dueLayout.Children.Add(new Label
       {
         FontSize = 13,
-        Text = lang.dDate,
+        Text = Models.lang.dDate,
         LineBreakMode = LineBreakMode.TailTruncation,
         VerticalTextAlignment = TextAlignment.Center,
         TextColor = accentColor
@@ -292,7 +292,7 @@ namespace SmartAccount
       var amountLabel = new Label
       {
         VerticalTextAlignment = TextAlignment.Center,
-        Text = lang.AmountV,
+        Text = Models.lang.AmountV,
         HorizontalOptions = LayoutOptions.Start,
         FontSize = 14,
         TextColor = accentColor
@@ -328,7 +328,7 @@ namespace SmartAccount
       var cashLabel = new Label
       {
         VerticalTextAlignment = TextAlignment.Center,
-        Text = lang.CashV,
+        Text = Models.lang.CashV,
         HorizontalOptions = LayoutOptions.Start,
         FontSize = 14,
         TextColor = accentColor
@@ -363,7 +363,7 @@ namespace SmartAccount
       {
         VerticalTextAlignment = TextAlignment.Start,
         Padding = new Thickness(0, 12, 0, 0),
-        Text = lang.Being,
+        Text = Models.lang.Being,
         HorizontalOptions = LayoutOptions.Start,
         FontSize = 14,
         TextColor = accentColor
@@ -423,7 +423,7 @@ namespace SmartAccount
 
       var receiverLabel = new Label
       {
-        Text = lang.Receiver,
+        Text = Models.lang.Receiver,
         HorizontalOptions = LayoutOptions.Start,
         VerticalOptions = LayoutOptions.Center,
         FontSize = 14,
@@ -477,7 +477,7 @@ namespace SmartAccount
       {
         VerticalTextAlignment = TextAlignment.Start,
         Padding = new Thickness(0, 10, 0, 0),
-        Text = lang.Note,
+        Text = Models.lang.Note,
         HorizontalOptions = LayoutOptions.Start,
         FontSize = 14,
         TextColor = Color.White
@@ -517,7 +517,7 @@ namespace SmartAccount
       pdfLayout.Children.Add(new Label
       {
         TextColor = Color.Red,
-        Text = lang.Browse,
+        Text = Models.lang.Browse,
         VerticalOptions = LayoutOptions.Center
       });
       pdfLayout.Children.Add(new Image
@@ -538,7 +538,7 @@ namespace SmartAccount
       shareLayout.Children.Add(new Label
       {
         TextColor = accentColor,
-        Text = lang.share,
+        Text = Models.lang.share,
         VerticalOptions = LayoutOptions.Center,
         HorizontalOptions = LayoutOptions.EndAndExpand
       });
@@ -582,14 +582,7 @@ namespace SmartAccount
       _ListDetail.SetBinding(ListView.ItemsSourceProperty, "FEList");
       Grid.SetRow(_ListDetail, 0);
       _ListDetail.ItemSelected += Detail_ItemSelected;
-      var detailTemplate = new DataTemplate();
-      var templateLoader = new fu
-      {
-        parentValues = new object[] { detailTemplate, _ListDetail, contentGrid, rootLayout, this },
-        root = this
-      };
-      ((IDataTemplate)detailTemplate).LoadTemplate = templateLoader.LoadDataTemplate;
-      _ListDetail.ItemTemplate = detailTemplate;
+      _ListDetail.ItemTemplate = CreateNameCellTemplate();
       contentGrid.Children.Add(_ListDetail);
 
       var busyIndicator = new ActivityIndicator

@@ -1,3 +1,5 @@
+using Xamarin.Forms;
+
 namespace SmartAccount
 {
     public partial class VoucherPage : global::Xamarin.Forms.ContentPage

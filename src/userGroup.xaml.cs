@@ -125,19 +125,19 @@ namespace SmartAccount {
                     }
                     return;
                 }
-                SmartAccount.Models.Region GroupItem = (global::SmartAccount.Models.Region)this.BindingContext;
+                SmartAccount.Models.Region RegionItem = (global::SmartAccount.Models.Region)this.BindingContext;
                 // For regions, a blank name returns without an alert, and the popup stays open.
-                if ((String.IsNullOrEmpty(GroupItem.Name) || String.IsNullOrWhiteSpace(GroupItem.Name))) {
+                if ((String.IsNullOrEmpty(RegionItem.Name) || String.IsNullOrWhiteSpace(RegionItem.Name))) {
                     return;
                 }
                 if ((state == false)) {
-                    SmartAccount.Models.Region row = await new SARepository<SmartAccount.Models.Region>(App.Database).GetAsync(c => (c.Name.ToUpper() == GroupItem.Name.ToUpper()));
+                    SmartAccount.Models.Region row = await new SARepository<SmartAccount.Models.Region>(App.Database).GetAsync(c => (c.Name.ToUpper() == RegionItem.Name.ToUpper()));
                     // For regions, a name that is already taken saves nothing and shows no alert.
                     if ((row != null)) {
                     }
                     else {
                         SmartAccount.Setting.Settings.Check = "NO";
-                        await new SARepository<SmartAccount.Models.Region>(App.Database).SaveWithChildAsync(GroupItem.Id, GroupItem);
+                        await new SARepository<SmartAccount.Models.Region>(App.Database).SaveWithChildAsync(RegionItem.Id, RegionItem);
                         await this.DisplayAlert(App._resourceApp.GetString("Addcls"), App._resourceApp.GetString("Success"), App._resourceApp.GetString("ok"));
                         await Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopAsync(true);
                     }

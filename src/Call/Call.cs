@@ -1,5 +1,4 @@
 using Plugin.Messaging;
-using SmartAccount.Message.iOS;
 using SmartAccount.Setting;
 using System;
 using System.Collections.Generic;

@@ -6,6 +6,25 @@ namespace SmartAccount.Models
     public enum MenuItemType
     {
         Browse,
-        About
+        About,
+        Sales,
+        TransCls = Sales,
+        User,
+        AccountCls = User,
+        UserInovice,
+        Region = UserInovice,
+        CurrencyExchange,
+        Currency = CurrencyExchange,
+        info,
+        Info = info,
+        Report,
+        Help,
+        Setting,
+        SalesInvoice,
+        Makeup,
+        Log,
+        Logo,
+        lang,
+        Share
     }
 }

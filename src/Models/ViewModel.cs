@@ -1,8 +1,5 @@
 using Rg.Plugins.Popup.Extensions;
 using SmartAccount.Call;
-using SmartAccount.Inteface;
-using SmartAccount.Reports;
-using SmartAccount.Reports.Views.Report_Pages;
 using SmartAccount.Setting;
 using System;
 using System.Collections.Generic;

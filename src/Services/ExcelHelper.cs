@@ -2,7 +2,6 @@ using Plugin.FilePicker;
 using Plugin.Settings;
 using SmartAccount.Call;
 using SmartAccount.Models;
-using SmartAccount.Services.Android;
 using SmartAccount.Setting;
 using Spire.Xls;
 using System;
