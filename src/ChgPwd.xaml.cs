@@ -27,7 +27,7 @@ namespace SmartAccount
         {
             try
             {
-                if (string.IsNullOrEmpty(Oldpwd.Text) || !Oldpwd.Text.Equals(SecureEx.DecStr(Settings.UserPass, "YOUR_ENCRYPTION_KEY")))
+                if (string.IsNullOrEmpty(Oldpwd.Text) || !Oldpwd.Text.Equals(SecureEx.DgetAuth(Settings.UserPass)))
                 {
                     await DisplayAlert(App._resourceApp.GetString("chPass"), App._resourceApp.GetString("errorPass"), App._resourceApp.GetString("ok"));
                     Oldpwd.Focus();

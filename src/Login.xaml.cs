@@ -118,7 +118,7 @@ namespace SmartAccount
             }
             catch (Exception )
             {
-                Application.Current.MainPage.DisplayAlert(App._resourceApp.GetString("error"), App._resourceApp.GetString("errorCnn"), App._resourceApp.GetString("ok"));
+                Application.Current.MainPage.DisplayAlert(App._resourceApp.GetString("error"), App._resourceApp.GetString("errorConn"), App._resourceApp.GetString("ok"));
 
             }
         }

@@ -6,11 +6,9 @@ using System.Text;
 using Android.App;
 using Android.Content;
 using Android.Content.PM;
-using Android.Media;
 using Android.Net;
 using Android.OS;
 using Android.Provider;
-using Android.Views;
 using Android.Widget;
 using AndroidNetUri = Android.Net.Uri;
 using AndroidSettProv = Android.Provider.Settings;
@@ -163,12 +161,12 @@ namespace SmartAccount.Droid
                 if (isNetworkReachable())
                 {
                     ANetMail_2.MailMessage mail = new ANetMail_2.MailMessage();
-                    ANetMail_2.SmtpClient SmtpServer = new ANetMail_2.SmtpClient("smtp.gmail.com");
+                    ANetMail_2.SmtpClient SmtpServer = new ANetMail_2.SmtpClient(SmartAccount.Setting.Settings.SmtpHost);
                     mail.From = new ANetMail_2.MailAddress("sender@mail.example");
                     mail.To.Add(SmartAccount.Setting.Settings.SendEmail);
                     mail.Subject = "From SmartAccountant";
-                    mail.Body = SecureEx.DecStr(Setting.Settings.UserPass, "DECRYPTION_KEY");
-                    SmtpServer.Port = 587;
+                    mail.Body = SecureEx.DgetAuth(Setting.Settings.UserPass);
+                    SmtpServer.Port = SmartAccount.Setting.Settings.SmtpPort;
                     SmtpServer.Credentials = new System.Net.NetworkCredential("SMTP_USERNAME", "SMTP_PASSWORD");
                     SmtpServer.EnableSsl = true;
 

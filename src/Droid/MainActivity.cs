@@ -6,9 +6,7 @@ using Android.App;
 using Android.Content;
 using Android.OS;
 using Android.Runtime;
-using Android.Views;
 using Android;
-using Android.Webkit;
 using Android.Widget;
 using Plugin.CurrentActivity;
 using Xamarin.Forms;
@@ -21,14 +19,12 @@ using Java.IO;
 using System.IO;
 using Xamarin.Essentials;
 using SQLite;
-using Java.Lang.Reflect;
 using System.Linq.Expressions;
 using AndroidX.Core.App;
 using Java.Lang;
 using String = Java.Lang.String;
 using System.Threading.Tasks;
 using SmartAccount.Models;
-using Xamarin.Forms.PlatformConfiguration.TizenSpecific;
 
 namespace SmartAccount.Droid
 {

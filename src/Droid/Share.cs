@@ -715,11 +715,11 @@ namespace SmartAccount.Droid
                         cell = new PdfPCell();
                         Paragraph p = new Paragraph("");
                         cell.AddElement(p);
-                        cell.BackgroundColor = WebColors.GetRGBColor("#fffcba");
+                        cell.BackgroundColor = WebColors.GetRgbColor("#fffcba");
                         table1.AddCell(cell);
 
                         cell = new PdfPCell();
-                        cell.BackgroundColor = WebColors.GetRGBColor("#fffcba");
+                        cell.BackgroundColor = WebColors.GetRgbColor("#fffcba");
                         cell.Padding = 5;
                         Paragraph p2a = new Paragraph(string.Format(App.AmtFormat, _trans.Sum(item => item.Credit)), langA._Cells.bluFont);
                         p2a.Alignment = Element.ALIGN_CENTER;
@@ -727,7 +727,7 @@ namespace SmartAccount.Droid
                         table1.AddCell(cell);
 
                         cell = new PdfPCell();
-                        cell.BackgroundColor = WebColors.GetRGBColor("#fffcba");
+                        cell.BackgroundColor = WebColors.GetRgbColor("#fffcba");
                         cell.Padding = 5;
                         Paragraph p3a = new Paragraph(string.Format(App.AmtFormat, _trans.Sum(item => item.Debit)), langA._Cells.footerRed);
                         p3a.Alignment = Element.ALIGN_CENTER;
@@ -735,7 +735,7 @@ namespace SmartAccount.Droid
                         table1.AddCell(cell);
 
                         cell = new PdfPCell();
-                        cell.BackgroundColor = WebColors.GetRGBColor("#fffcba");
+                        cell.BackgroundColor = WebColors.GetRgbColor("#fffcba");
                         cell.Padding = 5;
                         cell.RunDirection = Share._Direction;
                         cell.NoWrap = false;
@@ -750,7 +750,7 @@ namespace SmartAccount.Droid
                         if (Convert.ToDecimal(_class.diffDC) >= 0)
                         {
                             cell = new PdfPCell(new Paragraph(MainActivity._resourceContainer.GetString("diffc") + _class.diffDC + " " + _class.currency, langA._Cells.footer));
-                            cell.BackgroundColor = WebColors.GetRGBColor("#fffcba");
+                            cell.BackgroundColor = WebColors.GetRgbColor("#fffcba");
                             cell.HorizontalAlignment = (int)Element.ALIGN_CENTER;
                             cell.RunDirection = Share._Direction;
                             cell.NoWrap = false;
@@ -761,7 +761,7 @@ namespace SmartAccount.Droid
                         else
                         {
                             cell = new PdfPCell(new Paragraph(MainActivity._resourceContainer.GetString("diffd") + _class.diffDC + " " + _class.currency, langA._Cells.footerRed));
-                            cell.BackgroundColor = WebColors.GetRGBColor("#fffcba");
+                            cell.BackgroundColor = WebColors.GetRgbColor("#fffcba");
                             cell.HorizontalAlignment = (int)Element.ALIGN_CENTER;
                             cell.RunDirection = Share._Direction;
                             cell.NoWrap = false;

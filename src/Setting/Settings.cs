@@ -39,6 +39,8 @@ namespace SmartAccount.Setting
         private const string BnftCreditKey = "BnftCredit_key";
         private const string BnftDebitKey = "BnftDebit_key";
         private const string ReportFooterKey = "ReportFooter_key";
+        private const string SmtpHostKey = "SmtpHost_key";
+        private const string SmtpPortKey = "SmtpPort_key";
 
         #endregion
 
@@ -71,6 +73,8 @@ namespace SmartAccount.Setting
         private static readonly string BnftCreditKeyDefault = string.Empty;
         private static readonly string BnftDebitKeyDefault = string.Empty;
         private static readonly string ReportFooterKeyDefault = string.Empty;
+        private static readonly string SmtpHostKeyDefault = "smtp.gmail.com";
+        private static readonly int SmtpPortKeyDefault = 587;
 
         private static ISettings AppSettings
         {
@@ -249,6 +253,25 @@ namespace SmartAccount.Setting
                 AppSettings.AddOrUpdateValue(nameof(ActiveKey), value);
             }
         }        
+
+        /// <summary>
+        /// The mail server that sends the forgotten password.
+        /// </summary>
+        public static string SmtpHost
+        {
+            get
+            {
+                return AppSettings.GetValueOrDefault<string>(nameof(SmtpHostKey), SmtpHostKeyDefault);
+            }
+        }
+
+        public static int SmtpPort
+        {
+            get
+            {
+                return AppSettings.GetValueOrDefault<int>(nameof(SmtpPortKey), SmtpPortKeyDefault);
+            }
+        }
 
         public static string SendEmail
         {

@@ -1,0 +1,33 @@
+// Stand-in for Android.OS.PowerManager: the app is not exempted from battery optimisation (so it
+// asks on each start, as on a new phone); wake locks do nothing.
+namespace Android.OS
+{
+    public class PowerManager
+    {
+        public bool IsIgnoringBatteryOptimizations(string packageName)
+        {
+            return false;
+        }
+
+        public WakeLock NewWakeLock(WakeLockFlags levelAndFlags, string tag)
+        {
+            return new WakeLock();
+        }
+
+        public class WakeLock
+        {
+            public void Acquire()
+            {
+            }
+
+            public void Release()
+            {
+            }
+        }
+    }
+
+    public enum WakeLockFlags
+    {
+        Partial = 1
+    }
+}
