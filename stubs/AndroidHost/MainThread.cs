@@ -138,14 +138,12 @@ namespace SmartAccount.Host
                 while (!closed && clock.ElapsedMilliseconds < capMs)
                 {
                     RunQueued();
-                    long completed = ThreadPool.CompletedWorkItemCount;
                     if (posted.Wait(quietMs))
                     {
                         posted.Release();
                         continue;
                     }
                     bool background = ThreadPool.PendingWorkItemCount > 0
-                        || ThreadPool.CompletedWorkItemCount != completed
                         || BusyWorkers() > busyBase
                         || Timer.ActiveCount - OwnTimers() > timerBase;
                     if (!background || WaitingForPerson())
