@@ -41,9 +41,9 @@ namespace SmartAccount.Droid
             cb.SetTextMatrix(50, document.PageSize.GetBottom(50));
             cb.ShowText(text);
             cb.EndText();
-            // The text starts at x 50, and the template at LeftMargin + len + 50. With a 36-point
-            // margin and 300-point text, the text ends at 350 and the total starts at 386.
-            cb.AddTemplate(template, document.LeftMargin + len+ 50, document.PageSize.GetBottom(50));
+            // The text starts at x 50 and is len wide, so the template with the total starts where
+            // the text ends ("... Page 2 of 3"), at x 50 + len.
+            cb.AddTemplate(template, 50 + len, document.PageSize.GetBottom(50));
         }
 
         public override void OnCloseDocument(PdfWriter writer, Document document)
