@@ -21,6 +21,7 @@ namespace SmartAccount.Host
 @"commands (NAME is a control's x:Name, or its text; case does not matter):
   tap NAME|TEXT         button, image button, tap gesture, toolbar item, or list row by its text
   tap row N [LIST]      the N-th row (from 1) of the list on screen, or of list LIST
+  tap row N NAME|TEXT   a button, image button or tap gesture inside the N-th row
   type NAME TEXT        focus an entry, editor or search bar and replace its text
                         (a NAME with spaces, such as a placeholder, goes in ""quotes"")
   enter [NAME]          the enter key: Completed (entry, editor) or search (search bar)
@@ -567,13 +568,29 @@ lines starting with '* ' are what the device showed; '! ' marks an error.";
             {
                 var list = words.Length > 2 ? Find(words[2], c => c.Kind == "list")?.Element as ListView : null;
                 var row = screen.Controls.FirstOrDefault(c => c.Kind == "row" && c.Number == number && (list == null || c.List == list));
-                return row == null ? "no row " + number + " on screen" : TapRow(row);
+                if (row == null || words.Length == 2 || list != null)
+                {
+                    return row == null ? "no row " + number + " on screen" : TapRow(row);
+                }
+                // A control inside the row: the rest of the words name it or show its text.
+                key = string.Join(" ", words.Skip(2));
+                var inner = Find(key, c => c.Kind != "row" && c.Cell == row.Cell);
+                if (inner == null)
+                {
+                    return "row " + number + " has nothing named or showing '" + key + "'";
+                }
+                return TapControl(inner, key);
             }
             var control = Find(key);
             if (control == null)
             {
                 return "nothing named or showing '" + key + "' on screen";
             }
+            return TapControl(control, key);
+        }
+
+        private string TapControl(Control control, string key)
+        {
             if (control.Element is ToolbarItem item)
             {
                 if (!item.IsEnabled)
