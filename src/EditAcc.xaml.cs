@@ -77,6 +77,9 @@ namespace SmartAccount
             var res = await region;
             if (res != null && res.Count > 0)
                 pickOfRegion.ItemsSource = res;
+            // A new ItemsSource clears the bound _User.Region; the user's own region is chosen
+            // again so that saving keeps it.
+            pickOfRegion.SelectedItem = res?.FirstOrDefault(r => r.Id == _User.RegionId);
             _UserGrp = await new SARepository<UserGroup>(App.Database).GetWithChildAsync(_User.UserGroupId);
            // A null RegionId becomes 0, and 0 means the account has no region, so no old region is
            // loaded.

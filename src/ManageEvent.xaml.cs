@@ -50,9 +50,9 @@ namespace SmartAccount
         {
             if (Setting.Settings.Check == "OK")
                 return true;
-            // An empty minute field is taken as "0", so only the hour is required.
-            if (String.IsNullOrEmpty(_lbmin.Text))
-                _lbmin.Text = "0";
+            // An empty minute field is taken as "0", so only the hour is required. The entry's
+            // behaviour shows a typed "0" as empty, so the "0" is kept aside, not written back.
+            string min = String.IsNullOrEmpty(_lbmin.Text) ? "0" : _lbmin.Text;
             if (String.IsNullOrEmpty(_lbhour.Text))
             {
                 DisplayAlert("وقت التنبيه", "يرجى إدخال وقت التنبيه", App._resourceApp.GetString("ok"));
@@ -61,17 +61,17 @@ namespace SmartAccount
             }
             // The accepted hour is 1 to 24 and the minute 0 to 60. Any other value keeps the user
             // on the page.
-            if (int.Parse(_lbhour.Text) > 24 || int.Parse(_lbhour.Text) == 0 || int.Parse(_lbmin.Text) > 60)
+            if (int.Parse(_lbhour.Text) > 24 || int.Parse(_lbhour.Text) == 0 || int.Parse(min) > 60)
             {
                 DisplayAlert("وقت التنبيه", "يرجى إدخال الوقت بالشكل الصحيح", App._resourceApp.GetString("ok"));
                 return true;
             }
             Setting.Settings.HOUR = _lbhour.Text;
-            Setting.Settings.MIN = _lbmin.Text;
+            Setting.Settings.MIN = min;
             // This compares the text against the values captured in the constructor, so "7" and
             // "07" count as a change. The reminder schedule is refreshed only when the text
             // differs, and only after the new values have been stored.
-            if ((!ch.Equals(_lbhour.Text) || !cm.Equals(_lbmin.Text)))
+            if ((!ch.Equals(_lbhour.Text) || !cm.Equals(min)))
             {
                 DependencyService.Get<ISALocHelper>().TReminder();
             }
@@ -83,22 +83,21 @@ namespace SmartAccount
         /// </summary>
         protected override void OnDisappearing()
         {
-            if (String.IsNullOrEmpty(_lbmin.Text))
-                _lbmin.Text = "0";
+            string min = String.IsNullOrEmpty(_lbmin.Text) ? "0" : _lbmin.Text;
             if (String.IsNullOrEmpty(_lbhour.Text))
             {
                 DisplayAlert(App._resourceApp.GetString("Notify"), "Please enter the alarm time", App._resourceApp.GetString("ok"));
                 _lbhour.Focus();
                 return;
             }
-            if (int.Parse(_lbhour.Text) > 24 || int.Parse(_lbhour.Text) == 0 || int.Parse(_lbmin.Text) > 60)
+            if (int.Parse(_lbhour.Text) > 24 || int.Parse(_lbhour.Text) == 0 || int.Parse(min) > 60)
             {
                 DisplayAlert(App._resourceApp.GetString("error"), App._resourceApp.GetString("sError"), App._resourceApp.GetString("ok"));
                 return;
             }
             Setting.Settings.HOUR = _lbhour.Text;
-            Setting.Settings.MIN = _lbmin.Text;
-            if ((!ch.Equals(_lbhour.Text) || !cm.Equals(_lbmin.Text)))
+            Setting.Settings.MIN = min;
+            if ((!ch.Equals(_lbhour.Text) || !cm.Equals(min)))
             {
                 DependencyService.Get<ISALocHelper>().TReminder();
             }
@@ -141,17 +140,16 @@ namespace SmartAccount
             return value.Date.ToString(App.RepTFormat);
         }
         /// <summary>
-        /// This runs after the popup reports a successful update. Unlike OnAppearing, it filters
-        /// against Now, so reminders earlier today drop out. It also sorts by AccName, so headers
-        /// follow name order rather than date.
+        /// This runs after the popup reports a successful update and rebuilds the list as
+        /// OnAppearing does.
         /// </summary>
         async void _GetReminder(object sender, EventArgs e)
         {
             getReminder = await new SARepository<TReminder>(App.Database).GetAllAsync();
             var rev = from TReminder in getReminder
-                      where DateTime.Compare(TReminder.Date, DateTime.Now) >= 0
+                      where DateTime.Compare(TReminder.Date, DateTime.Today) >= 0
                       select TReminder;
-            var rvenGroup = from REvent in rev.OrderBy(REvent => REvent.AccName)
+            var rvenGroup = from REvent in rev.OrderBy(REvent => REvent.Date)
                             group REvent by Convert(REvent.Date) into EventGroup
                             select new Grouping<string, TReminder>(EventGroup.Key, EventGroup);
 

@@ -179,12 +179,10 @@ namespace SmartAccount
                     {
                         List<Account> TrAcc = await new SARepository<Account>(Database).GetALLWhereAsync(a => a.UserId == 1);
                         TrAccount = TrAcc;
-                        // CurrencyId is matched against the currency's position in the list plus
-                        // one, so this assumes currency ids run 1, 2, 3... in list order.
                         // Contains(null) is false, so a missing account falls through to "0".
-                        if (TrAccount.Contains(TrAccount.Where(a => a.CurrencyId == _AccTapeList.FindIndex(c => c.CurName == Setting.Settings.DefCurrency) + 1).FirstOrDefault()))
+                        if (TrAccount.Contains(TrAccount.Where(a => a.CurrencyId == _AccTapeList.Find(c => c.CurName == Setting.Settings.DefCurrency)?.Id).FirstOrDefault()))
                         {
-                            _TrBal.Text = string.Format(AmtFormat, TrAccount.Where(a => a.CurrencyId == _AccTapeList.FindIndex(c => c.CurName == Setting.Settings.DefCurrency) + 1).FirstOrDefault().AccBalance);
+                            _TrBal.Text = string.Format(AmtFormat, TrAccount.Where(a => a.CurrencyId == _AccTapeList.Find(c => c.CurName == Setting.Settings.DefCurrency)?.Id).FirstOrDefault().AccBalance);
                         }
                         else
                         {
@@ -283,7 +281,6 @@ namespace SmartAccount
                 Setting.Settings.DefCurrency = BtnPkrCUR.Text;
                 if (!Setting.Settings.IsBasic)
                 {
-                    // Unlike OnAppearing, this matches by the currency's own Id.
                     if (TrAccount.Contains(TrAccount.Where(a => a.CurrencyId == curr.Id).FirstOrDefault()))
                     {
                         _TrBal.Text = string.Format(AmtFormat, TrAccount.Where(a => a.CurrencyId == curr.Id).FirstOrDefault().AccBalance);

@@ -82,7 +82,9 @@ namespace SmartAccount.Models
                                     App._resourceApp.GetString("DelClass"), App._resourceApp.GetString("ok"));
                                 return;
                             }
-                            if (!string.IsNullOrEmpty(Settings.DefTRTYPE) && Settings.DefTRTYPE == item.Tran_Type)
+                            // DefTRTYPE holds the type picker's index. It points at this type, or at
+                            // a later one that the delete shifts, when it is not below this index.
+                            if (!string.IsNullOrEmpty(Settings.DefTRTYPE) && int.Parse(Settings.DefTRTYPE) >= (await new SARepository<TranType>(App.Database).GetALLWhereAsync(t => t.Id < item.Id)).Count)
                                 Settings.DefTRTYPE = null;
 
                             DeleteCls(item);
@@ -101,7 +103,8 @@ namespace SmartAccount.Models
                                     App._resourceApp.GetString("DelClass"), App._resourceApp.GetString("ok"));
                                 return;
                             }
-                            if (!string.IsNullOrEmpty(Settings.DefACC) && Settings.DefACC == item.Name)
+                            // DefACC holds a picker index, as DefTRTYPE does.
+                            if (!string.IsNullOrEmpty(Settings.DefACC) && int.Parse(Settings.DefACC) >= (await new SARepository<UserGroup>(App.Database).GetALLWhereAsync(g => g.Id < item.Id)).Count)
                                 Settings.DefACC = null;
 
                             DeleteCls(item);
