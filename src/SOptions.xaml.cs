@@ -299,25 +299,25 @@ namespace SmartAccount
             App.isRunning = false;
         }
         /// <summary>
-        /// Replaces the live database file with backupDB. async void means callers cannot await it,
-        /// so their code after the call runs before the restore finishes.
+        /// Replaces the live database file with backupDB. Callers await it, since they delete
+        /// backupDB once it returns.
         /// </summary>
-        async void RestoreData(string backupDB, string currentDB)
+        async Task RestoreData(string backupDB, string currentDB)
         {
             try
             {
                 if (File.Exists(backupDB))
                 {
-                    // Closes the shared connection first so the live file can be overwritten.
-                    RepClass._closeDB();
-                    File.Copy(backupDB, currentDB, true);
-                    var conn1 = new SQLiteAsyncConnection(currentDB, true);
+                    var conn1 = new SQLiteAsyncConnection(backupDB, true);
                     // The highest-Id transaction is used to keep the voucher counter at or above
-                    // the restored data. If there are no transactions, the restore counts as
-                    // failed, even though the file has already been copied.
+                    // the restored data. A file that is not a database, or has no transactions, is
+                    // not copied.
                     var maxItem = await conn1.Table<Transaction>().OrderByDescending(p => p.Id).FirstOrDefaultAsync();
                     if (maxItem != null)
                     {
+                        // Closes the shared connection first so the live file can be overwritten.
+                        RepClass._closeDB();
+                        File.Copy(backupDB, currentDB, true);
                         int num = maxItem.VoucherNo;
                         // SERNO only ever increases here. For example, stored "120" with a
                         // restored voucher 95 keeps 120, and stored "80" becomes "95".
@@ -415,11 +415,11 @@ namespace SmartAccount
                         var fileName = fileData.FilePath;
                         File_Name = fileData.FileName;
                         byte[] savedata = fileData.DataArray;
-                        // An empty pick returns here, and this return also skips the isRunning
-                        // reset at the end of the method.
+                        // An empty pick returns here, releasing the guard first.
                         if (savedata.Length == 0)
                         {
                             await Application.Current.MainPage.DisplayAlert(App._resourceApp.GetString("error"), "No Data found", App._resourceApp.GetString("ok"));
+                            App.isRunning = false;
                             return;
                         }
                         string file_name = Path.Combine(rootPath, File_Name);
@@ -445,7 +445,7 @@ namespace SmartAccount
                                         if (answer2 == true)
                                         {
                                             RepClass._closeDB();
-                                            RestoreData(file_name, DependencyService.Get<ISALocHelper>().GetLocalFilePath("SAccount.db3"));
+                                            await RestoreData(file_name, DependencyService.Get<ISALocHelper>().GetLocalFilePath("SAccount.db3"));
                                         }
                                     }
                                 }
@@ -476,7 +476,7 @@ namespace SmartAccount
                                             if (answer2 == true)
                                             {
                                                 RepClass._closeDB();
-                                                RestoreData(dbfilename, DependencyService.Get<ISALocHelper>().GetLocalFilePath("SAccount.db3"));
+                                                await RestoreData(dbfilename, DependencyService.Get<ISALocHelper>().GetLocalFilePath("SAccount.db3"));
                                             }
                                         }
                                     }
@@ -489,8 +489,7 @@ namespace SmartAccount
                                 }
                             }
                         }
-                        // The copies are removed once the picked file is handled. RestoreData is
-                        // not awaited, so this can run before its own File.Exists check.
+                        // The copies are removed once the picked file is handled.
                         if (File.Exists(file_name)) File.Delete(file_name);
                         if (File.Exists(dbfilename)) File.Delete(dbfilename);
                     }

@@ -183,7 +183,7 @@ namespace SmartAccount.Droid
 
             }
 
-            catch (Java.Lang.Exception Ex)
+            catch (Exception Ex)
             {
 
                 Application.Current.MainPage.DisplayAlert(MainActivity._resourceContainer.GetString("error"), Ex.Message, MainActivity._resourceContainer.GetString("ok"));
@@ -236,10 +236,6 @@ namespace SmartAccount.Droid
                 if (file.CanWrite())
                 {
                     string srcPath = Path.Combine(root + filePath, srcFilename);
-                    if (System.IO.File.Exists(destFileName))
-                    {
-                        System.IO.File.Delete(destFileName);
-                    }
                     if (IsCopy)
                     {
                         RestoreData(filePath, srcFilename, destFileName, root);
@@ -268,24 +264,29 @@ namespace SmartAccount.Droid
                     Java.IO.File src = new Java.IO.File(root + filePath, srcFilename);
                     if (src.Exists())
                     {
-                        var channelIn = new Java.IO.FileInputStream(src)
-                            .Channel;
-
-                        Models.RepClass._closeDB();
-                        var channelOut = new Java.IO.FileOutputStream(file1)
-                            .Channel;
-                        channelOut.TransferFrom(channelIn, 0, channelIn.Size());
-                        channelIn.Close();
-                        channelOut.Close();
-
-
-                        SQLite.SQLiteAsyncConnection conn1 = new SQLite.SQLiteAsyncConnection(new LocalFileHelper().GetLocalFilePath("SAccount.db3"),true);
+                        // The backup is read before it replaces the live database, so a file that
+                        // is not a database, or has no transactions, leaves the live one as it is.
+                        SQLite.SQLiteAsyncConnection conn1 = new SQLite.SQLiteAsyncConnection(src.Path,true);
                         var checkDB = await conn1.Table<Models.Transaction>()
                             .OrderByDescending(p => p.Id)
                             .FirstOrDefaultAsync();
 
                         if (checkDB != null)
                         {
+                            var channelIn = new Java.IO.FileInputStream(src)
+                                .Channel;
+
+                            Models.RepClass._closeDB();
+                            if (System.IO.File.Exists(destFileName))
+                            {
+                                System.IO.File.Delete(destFileName);
+                            }
+                            var channelOut = new Java.IO.FileOutputStream(file1)
+                                .Channel;
+                            channelOut.TransferFrom(channelIn, 0, channelIn.Size());
+                            channelIn.Close();
+                            channelOut.Close();
+
                             int max = checkDB.VoucherNo;
                             if (string.IsNullOrEmpty(Setting.Settings.SERNO) || int.Parse(Setting.Settings.SERNO) < max)
                             {

@@ -287,8 +287,8 @@ namespace SmartAccount.Droid
             catch { }
         }
         /// <summary>
-        /// Overwrites the live database with the backup, then checks it by reading the newest
-        /// transaction. The temp file is deleted only after that check succeeds.
+        /// Checks the backup by reading its newest transaction, then overwrites the live database
+        /// with it. The temp file is deleted only after that check succeeds.
         /// </summary>
         private async void RestoreData(string backupDB, string currentDB)
         {
@@ -296,13 +296,13 @@ namespace SmartAccount.Droid
             {
                 if (System.IO.File.Exists(backupDB))
                 {
-                    RepClass._closeDB();
-                    System.IO.File.Copy(backupDB, currentDB, true);
                     SQLite.SQLiteAsyncConnection conn2 =
-                        new SQLiteAsyncConnection(currentDB, true);
+                        new SQLiteAsyncConnection(backupDB, true);
                     var e1_ = await conn2.Table<Transaction>().OrderByDescending(e => e.Id).FirstOrDefaultAsync();
                     if (e1_ != null)
                     {
+                        RepClass._closeDB();
+                        System.IO.File.Copy(backupDB, currentDB, true);
                         int voucherno1 = e1_.VoucherNo;
                         // Voucher numbering continues from whichever is higher, the stored serial
                         // or the restored data. This avoids duplicate voucher numbers.
@@ -486,8 +486,8 @@ namespace SmartAccount.Droid
                                 // receiver has no async context, so the receiver finishes its work
                                 // before returning.
                                 List<TReminder> lstRep = conn1.Table<TReminder>().ToListAsync().Result;
-                                string currenDate = DateTime.Now.ToString(App.RepTFormat);
-                                List<TReminder> Rem = lstRep.FindAll(a => currenDate == a.Date.ToString(App.RepTFormat));
+                                string currenDate = DateTime.Now.ToString("yyyy/MM/dd");
+                                List<TReminder> Rem = lstRep.FindAll(a => currenDate == a.Date.ToString("yyyy/MM/dd"));
                                 if (Rem.Count != 0)
                                 {
                                     foreach (TReminder ss in Rem)

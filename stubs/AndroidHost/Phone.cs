@@ -6,8 +6,11 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Security;
 using System.Reflection;
 using System.Text;
+using Plugin.Settings;
 using Rg.Plugins.Popup.Services;
 using StandIn;
 using Xamarin.Forms;
@@ -30,7 +33,8 @@ namespace SmartAccount.Host
   answer TEXT           press a button of the open alert or action sheet; a prompt's text
   drawer open|close     open or close the drawer (the master page)
   back                  the Back key: closes a dialog or file screen, else the activity's OnBackPressed
-  alarm                 deliver the next due alarm to its receiver
+  alarm                 deliver the next due alarm to its receiver, the clock reading its time
+  network on|off        connect or disconnect the device's network
   file PATH|cancel      answer the oldest screen waiting for a file (picker, camera, save-as)
   screen                show the screen again
   wait                  let pending background work finish
@@ -67,6 +71,12 @@ lines starting with '* ' are what the device showed; '! ' marks an error.";
 
         public List<Exception> Crashes { get; } = new List<Exception>();
 
+        /// <summary>Set before Start: the device runs the mail server stand-in (Mail) under the
+        /// device folder, points the app's mail settings at it and trusts its certificate.</summary>
+        public bool Smtp { get; set; }
+
+        public SmtpReceiver Mail { get; private set; }
+
         /// <summary>The page on top: popup, modal, or the current page of the main page (the drawer
         /// when open).</summary>
         public Page CurrentPage => TopPage(out _);
@@ -93,11 +103,16 @@ lines starting with '* ' are what the device showed; '! ' marks an error.";
             Environment.SetEnvironmentVariable("XDG_DOCUMENTS_DIR", DeviceHub.DataDir);
 
             DeviceHub.Shown.Clear();
+            DeviceHub.Online = true;
             DeviceHub.FileRequests.Clear();
             DeviceHub.Alarms.Clear();
             DeviceHub.Showing += OnShowing;
             DeviceHub.ApplicationLoaded = OnApplicationLoaded;
             DeviceHub.Exited = OnExited;
+            if (Smtp)
+            {
+                StartMail();
+            }
 
             Main = new MainThread { AfterEach = SyncPages, Crashed = OnCrash, WaitingForPerson = () => dialogs.Count > 0 || DeviceHub.FileRequests.Count > 0 };
             typeof(MessagingCenter).GetMethod("ClearSubscribers", BindingFlags.NonPublic | BindingFlags.Static)?.Invoke(null, null);
@@ -212,11 +227,34 @@ lines starting with '* ' are what the device showed; '! ' marks an error.";
             {
             }
             Application.ClearCurrent();
+            if (Mail != null)
+            {
+                Mail.Dispose();
+#pragma warning disable SYSLIB0014
+                ServicePointManager.ServerCertificateValidationCallback = null;
+#pragma warning restore SYSLIB0014
+            }
             for (int i = 0; i < Variables.Length && saved != null; i++)
             {
                 Environment.SetEnvironmentVariable(Variables[i], saved[i]);
             }
             Ended = true;
+        }
+
+        /// <summary>The mail server the app's settings (SmtpHostKey, SmtpPortKey) point at, and a
+        /// trust store that also accepts its certificate, as a device with it installed would.</summary>
+        private void StartMail()
+        {
+            string folder = Path.Combine(DeviceHub.Root, "mail");
+            Mail = new SmtpReceiver(folder);
+            CrossSettings.Current.AddOrUpdateValue("SmtpHostKey", "127.0.0.1");
+            CrossSettings.Current.AddOrUpdateValue("SmtpPortKey", Mail.Port);
+            string trusted = Mail.Certificate.GetCertHashString();
+#pragma warning disable SYSLIB0014
+            ServicePointManager.ServerCertificateValidationCallback = (sender, certificate, chain, errors) =>
+                errors == SslPolicyErrors.None || certificate?.GetCertHashString() == trusted;
+#pragma warning restore SYSLIB0014
+            DeviceHub.Show("mail", "SMTP server on 127.0.0.1:" + Mail.Port + ", messages stored in " + folder);
         }
 
         private string Output(string error)
@@ -523,6 +561,13 @@ lines starting with '* ' are what the device showed; '! ' marks an error.";
                     return Back();
                 case "alarm":
                     return Alarm();
+                case "network":
+                    if (!Same(arg, "on") && !Same(arg, "off"))
+                    {
+                        return "network on|off";
+                    }
+                    DeviceHub.Online = Same(arg, "on");
+                    return null;
                 case "file":
                     return File(arg);
                 case "screen":
@@ -881,7 +926,7 @@ lines starting with '* ' are what the device showed; '! ' marks an error.";
             {
                 return "no alarm is set";
             }
-            DeviceHub.Show("alarm", alarm.Describe ?? ("request code " + alarm.RequestCode));
+            long at = alarm.TriggerAtMillis;
             if (alarm.IntervalMillis > 0)
             {
                 alarm.TriggerAtMillis += alarm.IntervalMillis;
@@ -890,8 +935,45 @@ lines starting with '* ' are what the device showed; '! ' marks an error.";
             {
                 DeviceHub.Alarms.Remove(alarm);
             }
-            alarm.Deliver();
+            AtTime(at, () =>
+            {
+                DeviceHub.Show("alarm", (alarm.Describe ?? ("request code " + alarm.RequestCode)) + "; the clock reads " + DateTime.Now.ToString("yyyy-MM-dd HH:mm"));
+                alarm.Deliver();
+            });
             return null;
+        }
+
+        /// <summary>Runs what the device does at an alarm's time: meanwhile the device clock
+        /// (DateTime.Now) reads the alarm's time of day (within its first minute), on the day
+        /// nearest to now, through a local time zone (TZ) whose offset makes it so.</summary>
+        private static void AtTime(long unixMillis, Action action)
+        {
+            double offset = (DateTimeOffset.FromUnixTimeMilliseconds(unixMillis).ToLocalTime().DateTime - DateTime.UtcNow).TotalMinutes;
+            int seconds = 60 * (int)Math.Ceiling(offset - 1440 * Math.Round(offset / 1440));
+            // A time zone file (TZif) with one type: the offset in seconds, named DEV.
+            var zone = new byte[54];
+            Encoding.ASCII.GetBytes("TZif").CopyTo(zone, 0);
+            zone[39] = 1;
+            zone[43] = 4;
+            for (int i = 0; i < 4; i++)
+            {
+                zone[44 + i] = (byte)(seconds >> (24 - 8 * i));
+            }
+            Encoding.ASCII.GetBytes("DEV").CopyTo(zone, 50);
+            string file = Path.Combine(DeviceHub.Root, "clock.tzif");
+            System.IO.File.WriteAllBytes(file, zone);
+            string saved = Environment.GetEnvironmentVariable("TZ");
+            Environment.SetEnvironmentVariable("TZ", file);
+            TimeZoneInfo.ClearCachedData();
+            try
+            {
+                action();
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("TZ", saved);
+                TimeZoneInfo.ClearCachedData();
+            }
         }
 
         private string File(string path)

@@ -1,6 +1,7 @@
 // Part of the stand-in device: the program. It starts the phone on the device folder (option
-// --device DIR, else SMARTACCOUNT_DEVICE, else ./device) and wires standard input and output to
-// it: one command a line, so a file of commands replays a run.
+// --device DIR, else SMARTACCOUNT_DEVICE, else ./device; --smtp also runs the mail server
+// stand-in, see Phone.Smtp) and wires standard input and output to it: one command a line, so a
+// file of commands replays a run.
 using System;
 using System.Threading.Tasks;
 
@@ -11,15 +12,20 @@ namespace SmartAccount.Host
         public static int Main(string[] args)
         {
             string device = Environment.GetEnvironmentVariable("SMARTACCOUNT_DEVICE");
+            bool smtp = false;
             for (int i = 0; i < args.Length; i++)
             {
                 if (args[i] == "--device" && i + 1 < args.Length)
                 {
                     device = args[++i];
                 }
+                else if (args[i] == "--smtp")
+                {
+                    smtp = true;
+                }
                 else if (args[i] == "--help" || args[i] == "-h")
                 {
-                    Console.WriteLine("dotnet run --project stubs/AndroidHost [--device DIR]");
+                    Console.WriteLine("dotnet run --project stubs/AndroidHost [--device DIR] [--smtp]");
                     Console.Write(Phone.Help + Environment.NewLine);
                     return 0;
                 }
@@ -29,7 +35,7 @@ namespace SmartAccount.Host
                 device = "device";
             }
             bool echo = Console.IsInputRedirected;
-            using (var phone = new Phone())
+            using (var phone = new Phone { Smtp = smtp })
             {
                 Console.Write(phone.Start(device));
                 while (!phone.Ended)

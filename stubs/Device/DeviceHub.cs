@@ -34,6 +34,9 @@ namespace StandIn
 
         public static float DisplayDensity { get; set; } = 3f;
 
+        /// <summary>Whether the device has a network connection (typed command: network on|off).</summary>
+        public static bool Online { get; set; } = true;
+
         /// <summary>Everything shown by the device, in order, as "kind: text".</summary>
         public static readonly List<string> Shown = new List<string>();
 

@@ -30,6 +30,9 @@ namespace SmartAccount.Tests
                 field.SetValue(null, null);
                 SQLiteAsyncConnection.ResetPool();
                 App.isRunning = false;
+                // The texts' culture (Models.lang), read once per process from the language setting.
+                typeof(Models.lang).GetField("resourceCulture", BindingFlags.NonPublic | BindingFlags.Static)
+                    .SetValue(null, Xamarin.Forms.DependencyService.Get<SmartAccount.lang.ILocalize>().GetCurrentCultureInfo());
             };
         }
 

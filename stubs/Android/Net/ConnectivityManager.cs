@@ -1,4 +1,5 @@
-// Stand-in for Android.Net.ConnectivityManager: the stand-in device is always connected.
+// Stand-in for Android.Net.ConnectivityManager: connected while the stand-in device is online
+// (StandIn.DeviceHub.Online).
 namespace Android.Net
 {
     public class ConnectivityManager
@@ -8,6 +9,6 @@ namespace Android.Net
 
     public class NetworkInfo
     {
-        public bool IsConnected => true;
+        public bool IsConnected => StandIn.DeviceHub.Online;
     }
 }
