@@ -200,6 +200,8 @@ namespace SmartAccount
             base.OnDisappearing();
             // Settings.Check is "OK" only while this popup is showing.
             Settings.Check = "NO";
+            // Closed without a save: the opener is told through SavedCanceled.
+            if (trprocess == null) OnSavedCancel();
         }
         protected override async void OnAppearing()
         {
@@ -311,6 +313,8 @@ private async void DO_OP()
                     if (pickOfTrType.SelectedIndex == -1)
                     {
                         await DisplayAlert(App._resourceApp.GetString("trType"), App._resourceApp.GetString("trType"), App._resourceApp.GetString("ok"));
+                        _isBusy.IsRunning = false;
+                        _isBusy.IsVisible = false;
                         return;
                     }
                     else if (string.IsNullOrEmpty(_Amnt.Text) || decimal.Parse(_Amnt.Text) == 0)
@@ -396,6 +400,8 @@ private async void DO_OP()
                     if (pickOfTrType.SelectedIndex == -1)
                     {
                         await DisplayAlert(App._resourceApp.GetString("trType"), App._resourceApp.GetString("trType"), App._resourceApp.GetString("ok"));
+                        _isBusy.IsRunning = false;
+                        _isBusy.IsVisible = false;
                         return;
                     }
                     else if (string.IsNullOrEmpty(_Amnt.Text) || decimal.Parse(_Amnt.Text) == 0)

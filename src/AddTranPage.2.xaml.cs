@@ -404,9 +404,8 @@ namespace SmartAccount
 					return;
 				}
 
-				// The lookup is a case-insensitive substring match, so a short name can pick up a
-				// longer one. pickOfTrType_SelectedIndexChanged uses an exact match instead.
-				var CurrUser0 = await new SARepository<User>(App.Database).GetAsync(a => a.Name.ToLower().Contains(AccName.ToLower()));
+				// The lookup is a case-insensitive exact match, as in pickOfTrType_SelectedIndexChanged.
+				var CurrUser0 = await new SARepository<User>(App.Database).GetAsync(a => a.Name.ToLower() == AccName.ToLower());
 				_CurrUser0 = CurrUser0;
 
 				if (_CurrUser0 == null)
@@ -419,7 +418,7 @@ namespace SmartAccount
 						// found, DO_OP restarts from the top with the new account.
 						addAccount.Disappearing += async (s, e) =>
 						{
-							var CurrUser0 = await new SARepository<User>(App.Database).GetAsync(a => a.Name.ToLower().Contains(AccName.ToLower()));
+							var CurrUser0 = await new SARepository<User>(App.Database).GetAsync(a => a.Name.ToLower() == AccName.ToLower());
 							_CurrUser0 = CurrUser0;
 
 							if (_CurrUser0 != null)
@@ -686,7 +685,7 @@ namespace SmartAccount
 
 		private async void CheckTrBalance(Account acc)
 		{
-			var z = await new SARepository<Transaction>(App.Database).GetALLWhereAsync(t => t.CurrencyId == CurrencyId && t.UserId == _TrUser.Id);
+			var z = await new SARepository<Transaction>(App.Database).GetALLWhereAsync(t => t.CurrencyId == acc.CurrencyId && t.UserId == _TrUser.Id);
 			List<Transaction> x = z;
 			// The counterparty's balance is the sign-flipped credit minus debit of its own rows.
 			// For example, credits 100 and debits 30 give -70.

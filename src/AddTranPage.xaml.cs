@@ -418,6 +418,7 @@ namespace SmartAccount
                     _Amnt.Focus();
 
                     var _User = await new SARepository<User>(App.Database).GetWithChildAsync(_CurrUser0.Id);
+                    await updateInfo();
                     updateList(_User);
 
                 }
@@ -601,6 +602,7 @@ namespace SmartAccount
                             if (_CurrUser0 != null)
                             {
                                 var _User = await new SARepository<User>(App.Database).GetWithChildAsync(_CurrUser0.Id);
+                                await updateInfo();
                                 updateList(_User);
                             }
                         }

@@ -90,6 +90,7 @@ namespace SmartAccount
                 {
                     await DisplayAlert(App._resourceApp.GetString("Amount"), App._resourceApp.GetString("enAmount"), App._resourceApp.GetString("ok"));
                     _Amnt.Focus();
+                    return;
                 }
                 else
                 {
@@ -140,8 +141,7 @@ namespace SmartAccount
                         await DisplayAlert(App._resourceApp.GetString("_addBal"), App._resourceApp.GetString("Success"), App._resourceApp.GetString("ok"));
                     }
                 }
-                // This also runs after the empty-amount alert, so other screens are notified and
-                // the popup closes whether or not anything was saved.
+                // After a save, other screens are notified and the popup closes.
                 MessagingCenter.Send(((App)Application.Current), "OnChargeCreated");
                 await Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopAsync();
             }

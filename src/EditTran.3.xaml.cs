@@ -58,7 +58,7 @@ namespace SmartAccount
                         else
                             _Account.LabelColor = "Red";
                         await new SARepository<Models.Account>(App.Database).UpdateAsync(_Account);
-                        _Note.Text = "(" + App._resourceApp.GetString("noCash") + ")" + transaction.Note;
+                        _Note.Text = "(" + App._resourceApp.GetString("noCash") + ")" + transaction.Note.Replace(App._resourceApp.GetString("noCash") + "#", "");
                         var STr = _Note.Text + "(" + App._resourceApp.GetString("Debit") +
                            " : " + transaction.Debit + ")";
                         if (getReminder != null)
@@ -180,7 +180,7 @@ namespace SmartAccount
                         else
                             _Account.LabelColor = "Red"; 
                         await new SARepository<Models.Account>(App.Database).UpdateAsync(_Account);
-                        _Note.Text = "(" + App._resourceApp.GetString("noCash") + ")" + transaction.Note;
+                        _Note.Text = "(" + App._resourceApp.GetString("noCash") + ")" + transaction.Note.Replace(App._resourceApp.GetString("noCash") + "#", "");
                         var STr = _Note.Text + "(" + App._resourceApp.GetString("Credit") +
                            " : " + transaction.Credit + ")";
                         if (getReminder != null)

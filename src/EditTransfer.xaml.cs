@@ -92,7 +92,7 @@ namespace SmartAccount
                                                       App._resourceApp.GetString("_Phone") };
                         var SpeciliatiesPickerData = new List<object>();
                         foreach (string p in BrowsingName)
-                            SpeciliatiesPickerData.Add(new { Title = p });
+                            SpeciliatiesPickerData.Add(new f<string>(p));
                         pickOfFiles.ItemsSource = SpeciliatiesPickerData;
                         pickOfFiles.Focus();
                     }
@@ -102,7 +102,7 @@ namespace SmartAccount
                                              App._resourceApp.GetString("_Phone") };
                         var SpeciliatiesPickerData = new List<object>();
                         foreach (string p in BrowsingName)
-                            SpeciliatiesPickerData.Add(new { Title = p });
+                            SpeciliatiesPickerData.Add(new f<string>(p));
                         pickOfFiles.ItemsSource = SpeciliatiesPickerData;
                         pickOfFiles.Focus();
                     }
@@ -529,7 +529,7 @@ namespace SmartAccount
                     // A debit entry is shared as a payment voucher and anything else as a receipt
                     // voucher.
                     if (TR.Debit > 0) { VocType = VoucherType.PaymentVoucher; };
-                    await Navigation.PushModalAsync(new VoucherPage(VocType, TR));
+                    await Xamarin.Forms.Application.Current.MainPage.Navigation.PushModalAsync(new VoucherPage(VocType, TR));
                     await PopupNavigation.Instance.PopAsync(true);
                 }
             }

@@ -14,6 +14,7 @@ namespace SmartAccount {
         
         private void SavedCanceleded(object sender, System.EventArgs e) {
             global::SmartAccount.Setting.Settings.Check = "NO";
+            this.tt.IsVisible = true;
         }
         
         public event System.EventHandler SavedSucceededd;

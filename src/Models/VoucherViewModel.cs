@@ -222,8 +222,8 @@ namespace SmartAccount.Models
                 // Shows the debit when it is positive, and the credit otherwise.
                 Amount = tran.Debit > 0 ? string.Format(App.AmtFormat, tran.Debit) : string.Format(App.AmtFormat, tran.Credit);
                 Transaction = tran;
-                await GetDueDate(tran.VoucherNo).ConfigureAwait(false);
-                await GetDic().ConfigureAwait(false);
+                await GetDueDate(tran.VoucherNo);
+                await GetDic();
 
             }
             catch (Exception ex)
