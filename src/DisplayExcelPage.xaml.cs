@@ -313,6 +313,9 @@ namespace SmartAccount
                     await DisplayAlert(App._resourceApp.GetString("trType"), App._resourceApp.GetString("trType"), App._resourceApp.GetString("ok"));
                     return;
                 }
+                // The document number becomes each entry's QTY: one that is not a whole number is
+                // refused here, before any balance is written.
+                int.Parse((BindingContext as ListViewGroupingViewModel).DocNumber);
 
                 foreach (var item in (BindingContext as ListViewGroupingViewModel).Items)
                 {
@@ -436,9 +439,9 @@ namespace SmartAccount
                             }
 
                             // IsSaved is set after OnSavedDone returns. OnSavedDone catches its
-                            // own exceptions, so the flag is set even when it showed an error
-                            // instead of writing.
-                            item.IsSaved = true;
+                            // own exceptions, so the flag is set only when the entry was stored
+                            // (it got an Id); a row that showed an error is tried again.
+                            item.IsSaved = _Transaction.Id > 0;
 
                         }
                     }
@@ -579,9 +582,7 @@ namespace SmartAccount
                             }
                             await new SARepository<Account>(App.Database).UpdateAsync(CurrentAcc);
 
-                            // QTY holds the document number. A document number that is not an
-                            // integer throws here. The exception is caught below after the
-                            // customer's balance has already been updated.
+                            // QTY holds the document number, checked in DO_OP before any write.
                             _Transaction.QTY = int.Parse(DocNumber);
                             _Transaction.TranTypeId = TrType.Id;
                             _Transaction.UserId = CurrentUser.Id;

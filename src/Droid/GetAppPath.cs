@@ -11,6 +11,7 @@ using System.Threading.Tasks;
 using SmartAccount.Call;
 using Xamarin.Forms;
 
+[assembly: Dependency(typeof(SmartAccount.Droid.GetAppPath))]
 namespace SmartAccount.Droid
 {
     /// <summary>

@@ -291,11 +291,13 @@ namespace SmartAccount.Models
 
         /// <summary>
         /// Hands the candidates to the page through PickUser, then waits on a pool thread until
-        /// PickedUser's setter empties PhoneHasMultiUsers.
+        /// PickedUser's setter empties PhoneHasMultiUsers. A picker closed without a choice empties
+        /// it too (UnFocused) and gives 0, so the row is dropped.
         /// </summary>
         private async Task<int> ChooseAccount(List<User> users)
         {
 
+            pickedUser = null;
             PhoneHasMultiUsers = users;
             OnPickUser();
          return await Task.Run(() =>
@@ -303,7 +305,7 @@ namespace SmartAccount.Models
               do
                 {
               } while (PhoneHasMultiUsers.Count() > 0);
-                return PickedUser.Id;
+                return PickedUser?.Id ?? 0;
             }).ConfigureAwait(false); ;
 
         }

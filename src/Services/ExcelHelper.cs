@@ -137,7 +137,9 @@ namespace SmartAccount.Services
 
                                 // The totals row is recognised only by an exact match of its first
                                 // cell with this label, in the sheet's own direction. Any other
-                                // wording is imported as a transaction row.
+                                // wording is imported as a transaction row. The totals row ends
+                                // the entries: the difference and balance rows an exported report
+                                // puts under it are not read.
                                 string totaltr = (sheet.IsRightToLeft ? "إجمالي العمليات : " : "Total of transactions : ");
                                 for (int i = index; i < rows; i++)
                                 {
@@ -160,26 +162,29 @@ namespace SmartAccount.Services
                                         }
                                         // A row may carry a debit or a credit, not both. Two
                                         // positive values are reported, but the row is still kept.
-                                        if (Convert.ToDecimal(sheet.Range.Rows[i].CellList[2].Value) > 0 && Convert.ToDecimal(sheet.Range.Rows[i].CellList[3].Value) > 0)
+                                        if (Amount(sheet.Range.Rows[i].CellList[2].Value) > 0 && Amount(sheet.Range.Rows[i].CellList[3].Value) > 0)
                                         {
                                             str.Append(string.Format(" &({0},3-4) Credit and Debit Error # The value of one of them must be zero ", i + 1));
                                         }
 
                                         // The row is added even when its error text is not empty,
                                         // so the caller can show each problem next to its row.
-                                        // decimal.Parse throws on a non-numeric debit or credit
-                                        // cell. The surrounding catch then ends the scan, and only
-                                        // the rows gathered so far are returned.
+                                        // An empty debit or credit cell reads as 0. Amount throws
+                                        // on a non-numeric debit or credit cell. The surrounding
+                                        // catch then ends the scan, and only the rows gathered so
+                                        // far are returned.
                                         DataList.Add(new ExcelData
                                         {
                                             Date = sheet.Range.Rows[i].CellList[0]?.DateTimeValue.ToString("yyyy/MM/dd"),
                                             Phone = sheet.Range.Rows[i].CellList[1]?.Value?.Replace("+", "00"),
-                                            Debit = decimal.Parse(sheet.Range.Rows[i].CellList[2]?.NumberText),
-                                            Credit = decimal.Parse(sheet.Range.Rows[i]?.CellList[3]?.NumberText),
+                                            Debit = Amount(sheet.Range.Rows[i].CellList[2]?.NumberText),
+                                            Credit = Amount(sheet.Range.Rows[i]?.CellList[3]?.NumberText),
                                             Description = sheet.Range.Rows[i].CellList[det]?.Text,
                                             Error = str.ToString()
                                         });
                                     }
+                                    else
+                                        break;
                                 }
                             }
                          
@@ -299,6 +304,14 @@ namespace SmartAccount.Services
         {
             var isNum = Double.TryParse(Convert.ToString(Expression), NumberStyles.Any, NumberFormatInfo.InvariantInfo, out _);
             return isNum;
+        }
+
+        /// <summary>
+        /// A debit or credit cell as a number; an empty cell is 0.
+        /// </summary>
+        private static decimal Amount(string text)
+        {
+            return (string.IsNullOrEmpty(text) ? 0 : decimal.Parse(text));
         }
 
         #region Excel Report
