@@ -50,15 +50,11 @@ namespace SmartAccount
                         else
                         {
                             lstUser = _TranList.Where(a => a.UserId == userSelected.Id && a.CurrencyId == CurrId && a.TranTypeId == TypeId).ToList();
-                            // In this single-account branch with a type filter, rows with UserId 2
-                            // or a non-zero Owner are also dropped from the period and opening
-                            // sets. lstUser does not drop them, so the balance in Amnt can differ
-                            // from opening plus period.
-                            lstDate = _TranList.Where(d => d.UserId == userSelected.Id && d.CurrencyId == CurrId && d.TranTypeId == TypeId && d.UserId != 2
-                                && d.Owner == 0 && DateTime.Compare(d.TranDate.Date, _FromDate.Date) >= 0 &&
+                            lstDate = _TranList.Where(d => d.UserId == userSelected.Id && d.CurrencyId == CurrId && d.TranTypeId == TypeId
+                                && DateTime.Compare(d.TranDate.Date, _FromDate.Date) >= 0 &&
                                  DateTime.Compare(d.TranDate.Date, _ToDate.Date) <= 0).ToList();
-                            initlst = _TranList.Where(d => d.UserId == userSelected.Id && d.CurrencyId == CurrId && d.TranTypeId == TypeId && d.UserId != 2
-                                && d.Owner == 0 && DateTime.Compare(d.TranDate.Date, _FromDate.Date) < 0).ToList();
+                            initlst = _TranList.Where(d => d.UserId == userSelected.Id && d.CurrencyId == CurrId && d.TranTypeId == TypeId
+                                && DateTime.Compare(d.TranDate.Date, _FromDate.Date) < 0).ToList();
                             list.ItemsSource = lstDate;
                         }
 

@@ -49,8 +49,8 @@ namespace SmartAccount
                         else
                         {
                             lstpre = _TranList.Where(a => a.UserId == userSelected.Id && a.CurrencyId == CurrId && a.TranTypeId == TypeId).ToList();
-                            lstDate = _TranList.Where(d => d.UserId == userSelected.Id && d.CurrencyId == CurrId && d.TranTypeId == TypeId && d.UserId != 2 && d.Owner == 0 && DateTime.Compare(d.TranDate.Date, _FromDate.Date) >= 0 && DateTime.Compare(d.TranDate.Date, _ToDate.Date) <= 0).ToList();
-                            initlst = _TranList.Where(d => d.UserId == userSelected.Id && d.CurrencyId == CurrId && d.TranTypeId == TypeId && d.UserId != 2 && d.Owner == 0 && DateTime.Compare(d.TranDate.Date, _FromDate.Date) < 0).ToList();
+                            lstDate = _TranList.Where(d => d.UserId == userSelected.Id && d.CurrencyId == CurrId && d.TranTypeId == TypeId && DateTime.Compare(d.TranDate.Date, _FromDate.Date) >= 0 && DateTime.Compare(d.TranDate.Date, _ToDate.Date) <= 0).ToList();
+                            initlst = _TranList.Where(d => d.UserId == userSelected.Id && d.CurrencyId == CurrId && d.TranTypeId == TypeId && DateTime.Compare(d.TranDate.Date, _FromDate.Date) < 0).ToList();
                             list.ItemsSource = lstDate;
                         }
                     }

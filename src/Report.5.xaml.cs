@@ -40,12 +40,8 @@ namespace SmartAccount
 						else
 						{
 							query = global::System.Linq.Enumerable.ToList(global::System.Linq.Enumerable.Where(this._TranList, (global::SmartAccount.Models.Transaction a) => (a.UserId.Equals(this.userSelected.Id) && (a.CurrencyId.Equals(this.CurrId) && a.TranTypeId.Equals(this.TypeId)))));
-							// Unlike the all-types branch above, the dated and opening lists here
-							// also drop UserId 2 and nonzero Owner rows, but query does not. The
-							// current balance can therefore include rows the footer totals leave
-							// out.
-							this.lstDate = global::System.Linq.Enumerable.ToList(global::System.Linq.Enumerable.Where(this._TranList, (global::SmartAccount.Models.Transaction d) => ((d.UserId.Equals(this.userSelected.Id) && (d.CurrencyId.Equals(this.CurrId) && d.TranTypeId.Equals(this.TypeId))) && ((d.UserId != 2) && ((d.Owner == 0) && ((d.TranDate.Date.CompareTo(this._FromDate.Date) >= 0) && (d.TranDate.Date.CompareTo(this._ToDate.Date) <= 0)))))));
-							this.initlst = global::System.Linq.Enumerable.ToList(global::System.Linq.Enumerable.Where(this._TranList, (global::SmartAccount.Models.Transaction d) => ((d.UserId.Equals(this.userSelected.Id) && (d.CurrencyId.Equals(this.CurrId) && d.TranTypeId.Equals(this.TypeId))) && ((d.UserId != 2) && ((d.Owner == 0) && d.TranDate.Date.CompareTo(this._FromDate.Date).Equals((-1)))))));
+							this.lstDate = global::System.Linq.Enumerable.ToList(global::System.Linq.Enumerable.Where(this._TranList, (global::SmartAccount.Models.Transaction d) => ((d.UserId.Equals(this.userSelected.Id) && (d.CurrencyId.Equals(this.CurrId) && d.TranTypeId.Equals(this.TypeId))) && ((d.TranDate.Date.CompareTo(this._FromDate.Date) >= 0) && (d.TranDate.Date.CompareTo(this._ToDate.Date) <= 0)))));
+							this.initlst = global::System.Linq.Enumerable.ToList(global::System.Linq.Enumerable.Where(this._TranList, (global::SmartAccount.Models.Transaction d) => ((d.UserId.Equals(this.userSelected.Id) && (d.CurrencyId.Equals(this.CurrId) && d.TranTypeId.Equals(this.TypeId))) && d.TranDate.Date.CompareTo(this._FromDate.Date).Equals((-1)))));
 							((global::Xamarin.Forms.ItemsView<global::Xamarin.Forms.Cell>)this.list).ItemsSource = this.lstDate;
 						}
 					}

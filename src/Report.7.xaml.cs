@@ -171,8 +171,8 @@ namespace SmartAccount
 
         private void Searchbar_Focused(object sender, FocusEventArgs e)
         {
-            // The first focus only arms _bool; later focuses open the search popup. Clearing the
-            // search text resets _bool, so the popup is skipped once more.
+            // A focus opens the search popup, except the first one after the search text was
+            // cleared: clearing it resets _bool.
             if(_bool == true)
             {
                 Search SePopup = new Search();
@@ -237,18 +237,18 @@ namespace SmartAccount
                     {
                         if (pickOfType.SelectedIndex == -1 || BtnPkrType.Text == App._resourceApp.GetString("All"))
                         {
-                            _newTran = _TranList.Where(d => d.User.Name == e.NewTextValue && d.CurrencyId == CurrId).ToList();
+                            _newTran = _TranList.Where(d => d.UserId == userSelected.Id && d.CurrencyId == CurrId).ToList();
 
-                            lstDate = _TranList.Where(d => d.User.Name == e.NewTextValue && d.CurrencyId == CurrId && DateTime.Compare(d.TranDate.Date, _FromDate.Date) >= 0 && DateTime.Compare(d.TranDate.Date, _ToDate.Date) <= 0).ToList();
-                            initlst = _TranList.Where(d => d.User.Name == e.NewTextValue && d.CurrencyId == CurrId && DateTime.Compare(d.TranDate.Date, _FromDate.Date) < 0).ToList();
+                            lstDate = _TranList.Where(d => d.UserId == userSelected.Id && d.CurrencyId == CurrId && DateTime.Compare(d.TranDate.Date, _FromDate.Date) >= 0 && DateTime.Compare(d.TranDate.Date, _ToDate.Date) <= 0).ToList();
+                            initlst = _TranList.Where(d => d.UserId == userSelected.Id && d.CurrencyId == CurrId && DateTime.Compare(d.TranDate.Date, _FromDate.Date) < 0).ToList();
                             list.ItemsSource = lstDate;
                         }
                         else
                         {
-                            _newTran = _TranList.Where(a => a.User.Name == e.NewTextValue && a.CurrencyId == CurrId && a.TranTypeId == TypeId).ToList();
+                            _newTran = _TranList.Where(a => a.UserId == userSelected.Id && a.CurrencyId == CurrId && a.TranTypeId == TypeId).ToList();
 
-                            lstDate = _TranList.Where(d => d.User.Name == e.NewTextValue && d.CurrencyId == CurrId && d.TranTypeId == TypeId && DateTime.Compare(d.TranDate.Date, _FromDate.Date) >= 0 && DateTime.Compare(d.TranDate.Date, _ToDate.Date) <= 0).ToList();
-                            initlst = _TranList.Where(d => d.User.Name == e.NewTextValue && d.CurrencyId == CurrId && d.TranTypeId == TypeId && DateTime.Compare(d.TranDate.Date, _FromDate.Date) < 0).ToList();
+                            lstDate = _TranList.Where(d => d.UserId == userSelected.Id && d.CurrencyId == CurrId && d.TranTypeId == TypeId && DateTime.Compare(d.TranDate.Date, _FromDate.Date) >= 0 && DateTime.Compare(d.TranDate.Date, _ToDate.Date) <= 0).ToList();
+                            initlst = _TranList.Where(d => d.UserId == userSelected.Id && d.CurrencyId == CurrId && d.TranTypeId == TypeId && DateTime.Compare(d.TranDate.Date, _FromDate.Date) < 0).ToList();
                             list.ItemsSource = lstDate;
                         }
 

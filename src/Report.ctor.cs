@@ -35,6 +35,8 @@ namespace SmartAccount
         bool State = true;
         bool Max;
         bool Min;
+        // As in TotalReport: a focus of the search bar opens the search popup, but not the one
+        // that follows clearing its text (SearchBar_TextChanged resets this).
         bool _bool = true;
 
         public Report(Task<List<Transaction>> tranList, User user)

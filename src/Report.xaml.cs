@@ -55,14 +55,13 @@ namespace SmartAccount
                         else
                         {
                             // SelectList has no date filter, so the balance in Amnt covers every
-                            // date. It also lacks the UserId != 2 and Owner == 0 conditions that
-                            // lstDate and initlst apply here.
+                            // date.
                             SelectList = _TranList.Where(a => a.UserId == userSelected.Id && a.CurrencyId == CurrId && a.TranTypeId == TypeId).ToList();
 
-                            lstDate = _TranList.Where(d => d.UserId == userSelected.Id && d.CurrencyId == CurrId && d.TranTypeId == TypeId && d.UserId != 2 && (d.Owner == 0)
+                            lstDate = _TranList.Where(d => d.UserId == userSelected.Id && d.CurrencyId == CurrId && d.TranTypeId == TypeId
                                 && DateTime.Compare(d.TranDate.Date, _FromDate.Date) >= 0 && DateTime.Compare(d.TranDate.Date, _ToDate.Date) <= 0).ToList();
                             
-                            initlst=_TranList.Where(d => d.UserId == userSelected.Id && d.CurrencyId == CurrId && d.TranTypeId == TypeId && d.UserId != 2 && (d.Owner == 0)
+                            initlst=_TranList.Where(d => d.UserId == userSelected.Id && d.CurrencyId == CurrId && d.TranTypeId == TypeId
                                 && DateTime.Compare(d.TranDate.Date, _FromDate.Date) < 0).ToList();
 
                             list.ItemsSource = lstDate;

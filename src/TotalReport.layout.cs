@@ -34,6 +34,7 @@ namespace SmartAccount
         Label Amnt;
         Label DescAmnt;
         Image _pdf;
+        Image sms;
 
         void InitializeComponent()
         {
@@ -302,6 +303,7 @@ namespace SmartAccount
             _footer.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(1, GridUnitType.Star) });
             _footer.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Auto });
             _footer.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Auto });
+            _footer.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Auto });
 
             Question = new Image
             {
@@ -344,6 +346,13 @@ namespace SmartAccount
                 VerticalOptions = LayoutOptions.Center
             };
             _footer.Children.Add(_pdf, 0, 0);
+
+            // The balances sent to every listed account (sms_Clicked), as DoTransaction's SMS image.
+            sms = new Image { Source = "SMS.png", HeightRequest = 25, HorizontalOptions = LayoutOptions.Center };
+            var smsTap = new TapGestureRecognizer();
+            smsTap.Tapped += sms_Clicked;
+            sms.GestureRecognizers.Add(smsTap);
+            _footer.Children.Add(sms, 5, 0);
             bodyStack.Children.Add(_footer);
 
             var pageStack = new StackLayout();

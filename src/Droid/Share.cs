@@ -212,10 +212,10 @@ namespace SmartAccount.Droid
                     cell.Border = Rectangle.NO_BORDER;
                     table1.AddCell(cell);
 
-                    // Widths follow the order in which cells were added: balance, credit, debit,
-                    // details, date. Under RTL the first column is drawn at the right edge.
-                    // Relative widths 30:22:22:59:22 give details about 38% of the table.
-                    table1.SetWidths(new float[] { 30f, 22f, 22f, 59f, 22f });
+                    // Widths go from the left edge, while under RTL the first cell added is drawn
+                    // at the right: date, details, debit, credit, balance. The date column is
+                    // wide enough for a date on one line, as in _Cells.
+                    table1.SetWidths(new float[] { 30f, 51f, 22f, 22f, 30f });
 
                     //Add column header data on column header
                     cell = new PdfPCell(new Phrase(MainActivity._resourceContainer.GetString("Bal"), langA._Cells.headFont));
@@ -528,9 +528,9 @@ namespace SmartAccount.Droid
                         cell.Colspan = 5;
                         table1.AddCell(cell);
 
-                        // Width order for the single-account layout: balance, credit, debit,
-                        // details, date.
-                        table1.SetWidths(new float[] { 30f, 22f, 22f, 58f, 22f });
+                        // Widths from the left edge for the single-account layout (RTL): date,
+                        // details, debit, credit, balance.
+                        table1.SetWidths(new float[] { 22f, 58f, 22f, 22f, 30f });
 
                         cell = new PdfPCell();
                         cell.Colspan = 5;
@@ -630,9 +630,9 @@ namespace SmartAccount.Droid
                         else
                         {
                             // For the group layout this second SetWidths replaces the earlier one,
-                            // because the column order changes to details, credit, debit, name,
-                            // date.
-                            table1.SetWidths(new float[] { 59f, 22f, 22f, 35f, 22f });
+                            // because the columns change to date, name, debit, credit, details from
+                            // the left edge.
+                            table1.SetWidths(new float[] { 22f, 35f, 22f, 22f, 59f });
                             //Add column header data on column header
                             cell = new PdfPCell(new Phrase(MainActivity._resourceContainer.GetString("Details"), langA._Cells.headFont));
                             cell.HorizontalAlignment = (int)Element.ALIGN_CENTER;
@@ -937,9 +937,9 @@ namespace SmartAccount.Droid
                     cell.Colspan = 3;
                     table1.AddCell(cell);
 
-                    // Widths in add order: last date/payment, balance, name. Relative widths are
-                    // 30:50:70.
-                    table1.SetWidths(new float[] { 30f, 50f, 70f });
+                    // Widths from the left edge (RTL): name, balance, last date/payment. Relative
+                    // widths are 70:50:30.
+                    table1.SetWidths(new float[] { 70f, 50f, 30f });
 
                     cell = new PdfPCell();
                     cell.Colspan = 2;
@@ -1221,15 +1221,17 @@ namespace SmartAccount.Droid
             {
                 try
                 {
+                    // The right-to-left branch below adds each row's cells already mirrored, so
+                    // the tables themselves run left to right.
                     PdfPTable table2 = new PdfPTable(3)
                     {
-                        RunDirection = _Direction,
+                        RunDirection = PdfWriter.RUN_DIRECTION_LTR,
                         WidthPercentage = 80
                     };
                     var (document, writer) = langA._Cells._Doc(ms);
 
 
-                    PdfPTable table1 = new PdfPTable(3) { RunDirection = _Direction, WidthPercentage = 80 };
+                    PdfPTable table1 = new PdfPTable(3) { RunDirection = PdfWriter.RUN_DIRECTION_LTR, WidthPercentage = 80 };
                     // These widths are for the RTL layout. The LTR branch sets them reversed,
                     // because each branch adds its cells in mirrored order.
                     table2.SetWidths(new float[] { 40f, 40f, 11f });
