@@ -199,11 +199,10 @@ namespace SmartAccount.Tests
             OpenReport(total: true);
             Run("tap _pdf", "answer إجمالي");
             Assert.Matches(@"(?s)أرصدة الحسابات.*Omar +300\.00 +2025/01/12.*155\.00", Pdf());
-            // The voucher's labels stand right of their values. (Its x:Static texts keep the
-            // language of the first start in this test process: "Browse".)
+            // The voucher's labels stand right of their values.
             Run("tap MBack");
             OpenReport();
-            Run("tap row 2", "answer مشاركة كملف PDF", "tap Browse");
+            Run("tap row 2", "answer مشاركة كملف PDF", "tap استعراض");
             Assert.Matches(@"(?s)سند قبض.*Omar +استلمنا من.*300\.00 +مبلغ وقدره", Pdf());
         }
 
