@@ -204,12 +204,15 @@ namespace SmartAccount.Tests
         }
 
         [Fact]
-        public void VoucherOfAnEntrySavesItsEditedFields()
+        public void EntryIsSharedAsTextAndAsAVoucherWithItsEditedFields()
         {
             Start();
             Seed(false);
             Home("Accounts");
-            Run("tap Ali", "tap rent", "tap (shareTR.png)", "answer Share as PDF");
+            Run("tap Ali", "tap rent", "tap (shareTR.png)", "answer Share as text");
+            Assert.Contains("android.intent.action.SEND type=text/plain", Screen);
+            Assert.Contains("Details : rent", Screen);
+            Run("tap (shareTR.png)", "answer Share as PDF");
             Assert.Contains("== modal VoucherPage: Receipt voucher ==", Screen);
             Assert.Contains("entry CustName: \"Ali\"", Screen);
             Run("type CustName Ali Hassan", "type _Note rent of May", "tap Share", "answer v1");
