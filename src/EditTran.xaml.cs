@@ -347,7 +347,7 @@ namespace SmartAccount
                     // voucher.
                     VoucherType _voucherType = VoucherType.ReceiptVoucher;
                     if (TR.Debit > 0) _voucherType = VoucherType.PaymentVoucher;
-                    await Application.Current.MainPage.Navigation.PushModalAsync(new VoucherPage(_voucherType, TR));
+                    await Navigation.PushModalAsync(new VoucherPage(_voucherType, TR));
                     // The edit popup is closed after the modal voucher page has been pushed.
                     await Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopAsync();
                 }

@@ -529,7 +529,7 @@ namespace SmartAccount
                     // A debit entry is shared as a payment voucher and anything else as a receipt
                     // voucher.
                     if (TR.Debit > 0) { VocType = VoucherType.PaymentVoucher; };
-                    await Xamarin.Forms.Application.Current.MainPage.Navigation.PushModalAsync(new VoucherPage(VocType, TR));
+                    await Navigation.PushModalAsync(new VoucherPage(VocType, TR));
                     await PopupNavigation.Instance.PopAsync(true);
                 }
             }

@@ -5,6 +5,7 @@ using System.Linq.Expressions;
 using System.Threading.Tasks;
 using SmartAccount.Models;
 using SQLite;
+using SQLiteNetExtensions.Exceptions;
 using SQLiteNetExtensionsAsync.Extensions;
 
 namespace SmartAccount

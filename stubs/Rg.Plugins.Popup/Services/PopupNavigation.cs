@@ -1,7 +1,8 @@
 // Stand-in for Rg.Plugins.Popup.Services.PopupNavigation: one popup stack for the app. Push
-// shows a page over the current one (Parent = the application, Appearing raised); pop takes the
-// top one off (Disappearing raised). The work is done at once on the calling thread; failures
-// end up in the returned task, as with an async method.
+// shows a page over the current one (its Parent the app's main page, so the popup's Navigation
+// reaches the app; Appearing raised); pop takes the top one off (Disappearing raised). The work
+// is done at once on the calling thread; failures end up in the returned task, as with an async
+// method.
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
@@ -45,7 +46,7 @@ namespace Rg.Plugins.Popup.Services
                 }
                 if (Application.Current != null)
                 {
-                    page.Parent = Application.Current;
+                    page.Parent = Application.Current.MainPage;
                 }
                 Pushing?.Invoke(this, new PopupNavigationEventArgs(page));
                 _stack.Add(page);
