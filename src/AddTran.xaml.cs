@@ -598,9 +598,9 @@ private async void DO_OP()
                 try
                 {
                     FTxtEnterd customer = e.SelectedItem as FTxtEnterd;
-                    // Every "/" in the note is replaced by the chosen shortcut's Detial, not only
-                    // the one that opened the list.
-                    _Note.Text=_Note.Text.Replace("/", customer.Detial);
+                    // The "/" that opened the list and the letters typed after it are replaced
+                    // by the chosen shortcut's Detial.
+                    _Note.Text=_Note.Text.Remove(_Note.Text.IndexOf("/")) + customer.Detial;
                     _ListView.IsVisible = false;
                    
 

@@ -404,8 +404,10 @@ namespace SmartAccount
 					return;
 				}
 
-				// The lookup is a case-insensitive exact match, as in pickOfTrType_SelectedIndexChanged.
-				var CurrUser0 = await new SARepository<User>(App.Database).GetAsync(a => a.Name.ToLower() == AccName.ToLower());
+				// The account picked from the list is kept while its name is the one in the field, so
+				// two accounts of one name stay apart. Otherwise the lookup is a case-insensitive
+				// exact match, as in pickOfTrType_SelectedIndexChanged.
+				var CurrUser0 = _CurrUser0?.Name.ToLower() == AccName.ToLower() ? _CurrUser0 : await new SARepository<User>(App.Database).GetAsync(a => a.Name.ToLower() == AccName.ToLower());
 				_CurrUser0 = CurrUser0;
 
 				if (_CurrUser0 == null)

@@ -191,9 +191,8 @@ public partial class AddTranPage : ContentPage
 			try
 			{
 				FTxtEnterd f = e.SelectedItem as FTxtEnterd;
-				// Every "/" in the note is replaced with the selected detail, not just the one
-				// that was typed last.
-				_Note.Text = _Note.Text.Replace("/", f.Detial);
+				// The "/" and the letters typed after it are replaced with the selected detail.
+				_Note.Text = _Note.Text.Remove(_Note.Text.IndexOf("/")) + f.Detial;
 				_ListDetail.IsVisible = false;
 			}
 			catch (Exception ex)

@@ -100,6 +100,7 @@ namespace SmartAccount
                     {
                         var transaction = new SARepository<Transaction>(App.Database).GetAsync(t => t.Id == checkT.Id).Result;
                         transactionList.Insert(index, transaction);
+                        checkT = transaction;
                     }
 
                     // After a delete the whole list is rebuilt from the user's children. After an

@@ -78,8 +78,9 @@ namespace SmartAccount
                 }
                 if (checkT != null)
                 {
-                    // checkT is the row opened in the edit popup; the removal below relies on it
-                    // still being an element of transactionList.
+                    // checkT is the row opened in the edit popup, or the copy put back in its place
+                    // by an earlier event of the same popup; the removal below relies on it still
+                    // being an element of transactionList.
                     int ind = transactionList.IndexOf(checkT);
                     transactionList.RemoveAt(ind);
                     if (deleted != "OK")
@@ -89,6 +90,7 @@ namespace SmartAccount
                         // until the read finishes.
                         Transaction trr = new SARepository<Transaction>(App.Database).GetAsync(t => t.Id == checkT.Id).Result;
                         transactionList.Insert(ind, trr);
+                        checkT = trr;
                     }
                     // "OK" from the popup means the row was deleted, so it is not put back and the
                     // page may need to close.

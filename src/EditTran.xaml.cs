@@ -427,9 +427,8 @@ namespace SmartAccount
                 try
                 {
                     FTxtEnterd t = e.SelectedItem as FTxtEnterd;
-                    // The chosen quick text replaces every '/' in the note, so one pick fills all
-                    // slash markers.
-                    _Note.Text = _Note.Text.Replace("/", t.Detial);
+                    // The chosen quick text replaces the '/' and the letters typed after it.
+                    _Note.Text = _Note.Text.Remove(_Note.Text.IndexOf("/")) + t.Detial;
                     _ListView.IsVisible = false;
                 }
                 catch (Exception ex) { await Application.Current.MainPage.DisplayAlert(App._resourceApp.GetString("error"), ex.Message, App._resourceApp.GetString("ok")); }

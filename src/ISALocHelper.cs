@@ -2,7 +2,7 @@ namespace SmartAccount
 {
     /// <summary>
     /// Device services that each platform supplies through the DependencyService: files,
-    /// backup and restore, the device identifier, alarms, e-mail and messaging.
+    /// backup and restore, the device identifier, alarms, e-mail, messaging and ending the app.
     /// </summary>
     public interface ISALocHelper
     {
@@ -18,5 +18,6 @@ namespace SmartAccount
         void SendPwdEmail();
         void TReminder();
         void smsWhatsapp(string currency, string phone, string message);
+        void Exit();
     }
 }

@@ -169,11 +169,11 @@ namespace SmartAccount
                     App._resourceApp.GetString("NO"));
                 if (result)
                 {
-                    // The connection pool is reset and the database closed before the window is
-                    // closed, so the SQLite file is released before the process ends.
+                    // The connection pool is reset and the database closed first, so the SQLite
+                    // file is released before the process ends.
                     SQLiteAsyncConnection.ResetPool();
                     RepClass._closeDB();
-                    Process.GetCurrentProcess().CloseMainWindow();
+                    DependencyService.Get<ISALocHelper>().Exit();
                 }
             });
             return true;
@@ -306,7 +306,7 @@ namespace SmartAccount
                     {
                         SQLiteAsyncConnection.ResetPool();
                         RepClass._closeDB();
-                        Process.GetCurrentProcess().CloseMainWindow();
+                        DependencyService.Get<ISALocHelper>().Exit();
                     }
                 }
                 catch { }
@@ -410,7 +410,7 @@ namespace SmartAccount
                     {
                         SQLiteAsyncConnection.ResetPool();
                         RepClass._closeDB();
-                        Process.GetCurrentProcess().CloseMainWindow();
+                        DependencyService.Get<ISALocHelper>().Exit();
                     }
                 }
                 catch { }

@@ -297,8 +297,8 @@ namespace SmartAccount
         }
         #region search transactions for a user
         /// <summary>
-        /// Opens the search popup, except for the first press after the search text was cleared,
-        /// which only sets _bool and dismisses the keyboard.
+        /// Opens the search popup only from the second press onward. The first press only sets
+        /// _bool and dismisses the keyboard.
         /// </summary>
         private void Searchbar_SearchButtonPressed(object sender, EventArgs e)
         {

@@ -171,8 +171,8 @@ namespace SmartAccount
 
         private void Searchbar_Focused(object sender, FocusEventArgs e)
         {
-            // A focus opens the search popup, except the first one after the search text was
-            // cleared: clearing it resets _bool.
+            // The first focus only arms _bool; later focuses open the search popup. Clearing the
+            // search text resets _bool, so the popup is skipped once more.
             if(_bool == true)
             {
                 Search SePopup = new Search();

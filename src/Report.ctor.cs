@@ -35,9 +35,9 @@ namespace SmartAccount
         bool State = true;
         bool Max;
         bool Min;
-        // As in TotalReport: a focus of the search bar opens the search popup, but not the one
-        // that follows clearing its text (SearchBar_TextChanged resets this).
-        bool _bool = true;
+        // The first focus or search press of the search bar only sets this; later ones open the
+        // search popup. Clearing the search text resets it (SearchBar_TextChanged).
+        bool _bool;
 
         public Report(Task<List<Transaction>> tranList, User user)
         {

@@ -235,6 +235,7 @@ namespace SmartAccount
         {
             try
             {
+                App.ReportFileName = string.Empty;
                 if (ListOfAccount.Count() <= 0) return;
                 List<AccountDetails> itemlist = await DetailList;
                 if (itemlist != null)

@@ -379,12 +379,11 @@ namespace SmartAccount
 
             if (answer)
             {
-                // The connection pool is reset and the database closed before the main window
-                // closes, so the new language applies on the next start without an open handle
-                // left behind.
+                // The connection pool is reset and the database closed before the app ends, so
+                // the new language applies on the next start without an open handle left behind.
                 SQLite.SQLiteAsyncConnection.ResetPool();
                 RepClass._closeDB();
-                System.Diagnostics.Process.GetCurrentProcess().CloseMainWindow();
+                DependencyService.Get<ISALocHelper>().Exit();
             }
         }
 

@@ -106,8 +106,8 @@ namespace SmartAccount
                 try
                 {
                     var item = e.SelectedItem as FTxtEnterd;
-                    // Every slash in the note is replaced, not only the one that opened the list.
-                    _Note.Text = _Note.Text.Replace("/", item.Detial);
+                    // The slash that opened the list and the letters typed after it are replaced.
+                    _Note.Text = _Note.Text.Remove(_Note.Text.IndexOf("/")) + item.Detial;
                     _ListDetail.IsVisible = false;
                 }
                 catch (System.Exception ex)

@@ -106,6 +106,7 @@ namespace SmartAccount.Droid
         }
 
         void ISALocHelper.TReminder() { MainActivity.DailyBackup(); }
+        void ISALocHelper.Exit() { Java.Lang.JavaSystem.Exit(0); }
         public string GetPath(string filename)
         {
 

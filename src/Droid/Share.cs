@@ -212,10 +212,8 @@ namespace SmartAccount.Droid
                     cell.Border = Rectangle.NO_BORDER;
                     table1.AddCell(cell);
 
-                    // Widths go from the left edge, while under RTL the first cell added is drawn
-                    // at the right: date, details, debit, credit, balance. The date column is
-                    // wide enough for a date on one line, as in _Cells.
-                    table1.SetWidths(new float[] { 30f, 51f, 22f, 22f, 30f });
+                    // Widths from the left edge (RTL): date, details, debit, credit, balance.
+                    table1.SetWidths(new float[] { 22f, 59f, 22f, 22f, 30f });
 
                     //Add column header data on column header
                     cell = new PdfPCell(new Phrase(MainActivity._resourceContainer.GetString("Bal"), langA._Cells.headFont));

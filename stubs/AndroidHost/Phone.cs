@@ -34,6 +34,7 @@ namespace SmartAccount.Host
   answer TEXT           press a button of the open alert or action sheet; a prompt's text
   drawer open|close     open or close the drawer (the master page)
   back                  the Back key: closes a dialog or file screen, else the activity's OnBackPressed
+  outside               a tap on the dimmed background beside the popup on top, which closes it
   alarm                 deliver the next due alarm to its receiver, the clock reading its time
   network on|off        connect or disconnect the device's network
   file PATH|cancel      answer the oldest screen waiting for a file (picker, camera, save-as)
@@ -560,6 +561,8 @@ lines starting with '* ' are what the device showed; '! ' marks an error.";
                     return Drawer(arg);
                 case "back":
                     return Back();
+                case "outside":
+                    return Outside();
                 case "alarm":
                     return Alarm();
                 case "network":
@@ -933,6 +936,21 @@ lines starting with '* ' are what the device showed; '! ' marks an error.";
                 return "no activity to go back from";
             }
             Activities.BackPressed();
+            return null;
+        }
+
+        /// <summary>The popups close on a tap beside them (none of the app's turns that off).</summary>
+        private string Outside()
+        {
+            if (Blocked() is string blocked)
+            {
+                return blocked;
+            }
+            if (PopupNavigation.Instance.PopupStack.Count == 0)
+            {
+                return "no popup is open";
+            }
+            PopupNavigation.Instance.PopAsync();
             return null;
         }
 

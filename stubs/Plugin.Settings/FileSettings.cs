@@ -77,18 +77,6 @@ namespace Plugin.Settings
             }
         }
 
-        public void Remove(string key)
-        {
-            lock (Gate)
-            {
-                var values = Read();
-                if (values.Remove(key))
-                {
-                    Write(values);
-                }
-            }
-        }
-
         private static string ToText(object value)
         {
             switch (value)

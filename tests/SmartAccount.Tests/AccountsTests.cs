@@ -293,8 +293,10 @@ namespace SmartAccount.Tests
             Run("tap rent", "type Text Monthly rent paid", "tap Save");
             Assert.Contains("row 1: / | rent | Monthly rent paid", Screen);
             Start();
-            Run("tap lbl5", "answer No", "type _Note /");
+            Run("tap lbl5", "answer No", "type _Note paid /re");
             Assert.Contains("row 1: rent", Screen);
+            Run("tap row 1 _ListDetail");
+            Assert.Contains("_Note: \"paid Monthly rent paid\"", Screen);
             Start();
             Run("tap lbl6", "tap Fenterd", "tap rent", "tap Del");
             Assert.Contains("list listView: 0 rows", Screen);

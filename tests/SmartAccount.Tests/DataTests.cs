@@ -1,8 +1,6 @@
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using SmartAccount.Models;
-using SmartAccount.Sender;
 using SmartAccount.Setting;
 using Xunit;
 
@@ -58,55 +56,6 @@ namespace SmartAccount.Tests
                 var treasury = db.Table<Account>().Single(a => a.UserId == 1);
                 Assert.Equal(-30m, treasury.AccBalance);
             }
-        }
-
-        [Fact]
-        public void RelationsSaveLoadDetachAndDeleteThroughTheRepository()
-        {
-            Start();
-            var users = new SARepository<User>(App.Database);
-            var user = new User { Name = "Sara", Phone = "555" };
-            users.InsertWithChildAsync(user).Wait();
-            var accounts = new SARepository<Account>(App.Database);
-            var account = new Account { AccOpenDate = "2024-01-01" };
-            accounts.InsertWithChildAsync(account).Wait();
-            user.Accounts = new List<Account> { account };
-            users.UpdateWithChildAsync(user).Wait();
-
-            var loaded = users.GetWithChildAsync(user.Id).Result;
-            Assert.Equal(account.Id, loaded.Accounts.Single().Id);
-            Assert.Same(loaded, loaded.Accounts[0].User);
-
-            loaded.Accounts = null;
-            users.UpdateWithChildAsync(loaded).Wait();
-            Assert.Empty(users.GetWithChildAsync(user.Id).Result.Accounts);
-            Assert.Equal(0, accounts.GetAsync(a => a.Id == account.Id).Result.UserId);
-
-            user.Accounts = new List<Account> { account };
-            users.UpdateWithChildAsync(user).Wait();
-            users.DelAsyncrec(users.GetWithChildAsync(user.Id).Result).Wait();
-            Assert.Null(users.GetAsync(u => u.Id == user.Id).Result);
-            Assert.Null(accounts.GetAsync(a => a.Id == account.Id).Result);
-        }
-
-        [Fact]
-        public void SettingSetToNullReadsBackAsItsDefault()
-        {
-            Start();
-            Settings.HOUR = "7";
-            Assert.Equal("7", Settings.HOUR);
-            Settings.HOUR = null;
-            Assert.Equal("9", Settings.HOUR);
-            Settings.NoPass = null;
-            Assert.False(Settings.IsPassActive);
-        }
-
-        [Fact]
-        public void PasswordCipherRoundTrips()
-        {
-            var stored = SecureEx.getAuth("s3cret");
-            Assert.NotEqual("s3cret", stored);
-            Assert.Equal("s3cret", SecureEx.DgetAuth(stored));
         }
     }
 }

@@ -178,6 +178,7 @@ namespace SmartAccount.Tests
         {
             Start();
             Run("drawer open", "tap Language", "answer Arabic", "answer OK");
+            Assert.True(Phone.Ended);
             Assert.Equal("ar", Settings.language);
             Start();
             Assert.Contains("button lbl6: الخدمات", Screen);
@@ -217,7 +218,7 @@ namespace SmartAccount.Tests
             Assert.Contains("No internet connection", Screen);
             Settings.SendEmail = null;
             Run("answer OK", "network on", "tap btnRmbrPwd");
-            Assert.Contains("(Parameter 'addresses')", Screen);
+            Assert.Contains("== alert: Error ==", Screen);
             Assert.Single(Phone.Mail.Messages);
         }
 

@@ -266,10 +266,12 @@ namespace SmartAccount.Tests
         {
             Start();
             Seed();
-            Run("tap lbl2", "tap row 1", "tap fstanding", "answer Financial position");
+            // After an Excel export of the account, the PDF keeps its own name.
+            Run("tap lbl2", "tap row 1", "tap ExcelFile", "answer Ali", "tap fstanding", "answer Financial position");
             Shows("== SOptions: Financial position ==", "group: US Dollar", "row 1: -145.00 |", "group: Euro", "row 2: 40.00 |");
             Run("tap PDF.png");
-            Assert.Matches(@"(?s)Financial position # Ali # Customers.*2025/01/21 +-145\.00 +US Dollar.*2025/01/15 +40\.00 +Euro", Pdf());
+            Assert.Matches(@"(?s)Financial position # Ali # Customers.*2025/01/21 +-145\.00 +US Dollar.*2025/01/15 +40\.00 +Euro", Pdf(out string path));
+            Assert.EndsWith("SmartAcc/SmartAccRep.pdf", path);
         }
 
         [Fact]
@@ -298,7 +300,10 @@ namespace SmartAccount.Tests
                 Entry(db, 2, "2025-01-11", 0, 500, 1, "capital in");
             }
             OpenReport();
-            Run("enter Searchbar", "type search aL");
+            // The first focus only arms the search; the search key then opens the popup.
+            Run("tap Searchbar", "enter Searchbar", "type search xyz");
+            Shows("== popup Search ==", "list list: 0 rows");
+            Run("outside", "enter Searchbar", "type search aL");
             Shows("== popup Search ==", "list list: 3 rows", "row 1: Equity capital", "row 2: Ali", "row 3: Ali");
             // The second Ali's entries only, though both share the name.
             Run("tap row 3");

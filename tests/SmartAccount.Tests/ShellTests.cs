@@ -9,19 +9,9 @@ namespace SmartAccount.Tests
     public class ShellTests : AppTest
     {
         [Fact]
-        public void FirstStartGoesToMainAndPasswordSwitchBringsTheLoginInCreateMode()
-        {
-            Assert.Contains("== MainPage: Smart Accountant ==", Start());
-            Run("drawer open", "check Switch_Pass on");
-            Assert.Contains("== Login", Start());
-            Assert.Contains("label lblLogin: Create a password", Screen);
-            Assert.Contains("entry _PassConf", Screen);
-        }
-
-        [Fact]
         public void LoginCreatesChecksAndRefusesPasswords()
         {
-            Start();
+            Assert.Contains("== MainPage: Smart Accountant ==", Start());
             Run("drawer open", "check Switch_Pass on");
             Start();
             Run("type AccessPwd 1234", "type _PassConf 1234", "type _Email me@mail.example", "tap btn");
@@ -94,7 +84,12 @@ namespace SmartAccount.Tests
             Start();
             Run("tap Exit.png");
             Assert.Contains("== alert: Exit ==", Screen);
-            Run("answer No", "back");
+            Run("answer No");
+            Assert.False(Phone.Ended);
+            Run("back");
+            Assert.True(Phone.Ended);
+            Start();
+            Run("tap Exit.png", "answer OK");
             Assert.True(Phone.Ended);
         }
     }

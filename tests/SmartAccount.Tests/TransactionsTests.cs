@@ -91,6 +91,19 @@ namespace SmartAccount.Tests
         }
 
         [Fact]
+        public void PickedAccountIsBookedThoughAnotherSharesItsName()
+        {
+            Start();
+            NewAccount("Ali Hassan");
+            using (var db = Db())
+                db.Insert(new User { Name = "Ali Hassan", Phone = "555", UserGroupId = 1 });
+            Home("New transaction");
+            Run("type AccNameList Ali", "tap row 2 _ListView", "type _Amnt 9", "tap Credit");
+            Assert.Equal(9m, Rows(4).Single().Credit);
+            Assert.Empty(Rows(3));
+        }
+
+        [Fact]
         public void CashDebitPastTheTreasuryIsRefusedButANoCashOneIsNot()
         {
             Start();
@@ -164,7 +177,8 @@ namespace SmartAccount.Tests
             FullMode();
             Seed(true);
             Home("Accounts");
-            Run("tap Ali", "tap rent", "type _AmntC 150", "date _DatePicker 2026-02-01", "type _Note rent+",
+            // A refused save first: the page still shows the saved row and balance after the next.
+            Run("tap Ali", "tap rent", "type _AmntC", "tap Save", "answer OK", "type _AmntC 150", "date _DatePicker 2026-02-01", "type _Note rent+",
                 "pick pickOfUType Debts", "tap Save");
             Assert.Contains("2026/02/01 | 150.00 | .00 | rent+", Screen);
             Assert.Equal((120m, 150m), (Balance(3), Balance(1)));
@@ -174,7 +188,8 @@ namespace SmartAccount.Tests
 
             Run("tap row 1", "tap Cancel");
             Assert.Contains("picker pickOfFiles: (Choose image source) [Camera|Phone]", Screen);
-            Run("type _AmntD 50", "tap btnupdate");
+            Run("type _AmntD", "tap btnupdate", "answer OK", "type _AmntD 50", "tap btnupdate");
+            Assert.Contains("label lblBalance: 100.00", Screen);
             Assert.Equal((100m, 50m), (Balance(3), Balance(4)));
             Assert.Equal(50m, Rows(4).Single().Credit);
         }

@@ -1,5 +1,5 @@
 // Stand-in for Xamarin.Essentials.Contacts: the device's contact picker. The person answers it
-// with a contact card (.vcf); its name and phone numbers are read from the card.
+// with a contact card (.vcf); its phone numbers are read from the card.
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -21,9 +21,8 @@ namespace Xamarin.Essentials
                     return;
                 }
                 var lines = File.ReadAllLines(path);
-                var name = lines.Where(l => l.StartsWith("FN:")).Select(l => l.Substring(3)).FirstOrDefault();
                 var phones = lines.Where(l => l.StartsWith("TEL")).Select(l => new ContactPhone(l.Substring(l.IndexOf(':') + 1).Trim())).ToList();
-                picked.TrySetResult(new Contact { DisplayName = name, Phones = phones });
+                picked.TrySetResult(new Contact { Phones = phones });
             });
             return picked.Task;
         }
@@ -31,7 +30,6 @@ namespace Xamarin.Essentials
 
     public class Contact
     {
-        public string DisplayName { get; set; }
         public List<ContactPhone> Phones { get; set; } = new List<ContactPhone>();
     }
 

@@ -15,7 +15,5 @@ namespace Plugin.Settings.Abstractions
         bool AddOrUpdateValue<T>(string key, T value);
 
         bool Contains(string key);
-
-        void Remove(string key);
     }
 }

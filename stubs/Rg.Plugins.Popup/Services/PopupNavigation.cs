@@ -7,7 +7,6 @@ using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using Rg.Plugins.Popup.Contracts;
-using Rg.Plugins.Popup.Events;
 using Rg.Plugins.Popup.Pages;
 using Xamarin.Forms;
 
@@ -21,14 +20,6 @@ namespace Rg.Plugins.Popup.Services
     internal sealed class PopupStackNavigation : IPopupNavigation
     {
         private readonly List<PopupPage> _stack = new List<PopupPage>();
-
-        public event EventHandler<PopupNavigationEventArgs> Pushing;
-
-        public event EventHandler<PopupNavigationEventArgs> Pushed;
-
-        public event EventHandler<PopupNavigationEventArgs> Popping;
-
-        public event EventHandler<PopupNavigationEventArgs> Popped;
 
         public IReadOnlyList<PopupPage> PopupStack => _stack.AsReadOnly();
 
@@ -48,10 +39,8 @@ namespace Rg.Plugins.Popup.Services
                 {
                     page.Parent = Application.Current.MainPage;
                 }
-                Pushing?.Invoke(this, new PopupNavigationEventArgs(page));
                 _stack.Add(page);
                 page.SendAppearing();
-                Pushed?.Invoke(this, new PopupNavigationEventArgs(page));
                 return Task.CompletedTask;
             }
             catch (Exception ex)
@@ -100,10 +89,8 @@ namespace Rg.Plugins.Popup.Services
         private void PopTop()
         {
             var page = _stack[_stack.Count - 1];
-            Popping?.Invoke(this, new PopupNavigationEventArgs(page));
             _stack.RemoveAt(_stack.Count - 1);
             page.SendDisappearing();
-            Popped?.Invoke(this, new PopupNavigationEventArgs(page));
         }
     }
 }

@@ -9,14 +9,14 @@ using SQLiteNetExtensions.Attributes;
 
 namespace SQLiteNetExtensions.Extensions
 {
-    public static class ReadOperations
+    internal static class ReadOperations
     {
         /// <summary>
         /// Loads the row with the given primary key and its relationships. Throws
         /// InvalidOperationException when there is no such row (as sqlite-net's Get does).
         /// With recursive, the loaded entities' CascadeRead relationships are followed too.
         /// </summary>
-        public static T GetWithChildren<T>(this SQLiteConnection conn, object pk, bool recursive = false)
+        internal static T GetWithChildren<T>(this SQLiteConnection conn, object pk, bool recursive = false)
             where T : new()
         {
             var element = conn.Get<T>(pk);
@@ -27,7 +27,7 @@ namespace SQLiteNetExtensions.Extensions
         /// <summary>
         /// Loads every row matching the filter (all rows when it is null) with its relationships.
         /// </summary>
-        public static List<T> GetAllWithChildren<T>(this SQLiteConnection conn, Expression<Func<T, bool>> filter = null,
+        internal static List<T> GetAllWithChildren<T>(this SQLiteConnection conn, Expression<Func<T, bool>> filter = null,
             bool recursive = false)
             where T : new()
         {

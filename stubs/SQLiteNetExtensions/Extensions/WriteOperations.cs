@@ -10,14 +10,14 @@ using SQLiteNetExtensions.Attributes;
 
 namespace SQLiteNetExtensions.Extensions
 {
-    public static class WriteOperations
+    internal static class WriteOperations
     {
         /// <summary>
         /// Inserts the element (filling an auto-increment key), then the elements not yet stored
         /// of its CascadeInsert lists (with their own relationships when recursive), then writes
         /// the foreign keys as UpdateWithChildren does.
         /// </summary>
-        public static void InsertWithChildren(this SQLiteConnection conn, object element, bool recursive = false)
+        internal static void InsertWithChildren(this SQLiteConnection conn, object element, bool recursive = false)
         {
             Insert(conn, element, recursive, new HashSet<object>(ReferenceComparer.Instance));
         }
@@ -28,7 +28,7 @@ namespace SQLiteNetExtensions.Extensions
         /// this element's key, and every other row linked to it is detached (foreign key NULL),
         /// so a null list detaches them all.
         /// </summary>
-        public static void UpdateWithChildren(this SQLiteConnection conn, object element)
+        internal static void UpdateWithChildren(this SQLiteConnection conn, object element)
         {
             var type = element.GetType();
             var relationships = Relationship.Of(type);
@@ -61,7 +61,7 @@ namespace SQLiteNetExtensions.Extensions
         /// Deletes the element by its primary key; when recursive, first the values held in
         /// memory by its CascadeDelete relationships, and theirs in turn.
         /// </summary>
-        public static void Delete(this SQLiteConnection conn, object element, bool recursive)
+        internal static void Delete(this SQLiteConnection conn, object element, bool recursive)
         {
             if (!recursive)
             {
