@@ -145,7 +145,8 @@ namespace SmartAccount
                         pickOfGrp.SelectedIndex = int.Parse(Setting.Settings.DefACC);
                     }
                     // ItemsSource is _GroupList, so picker indexes map one-to-one onto that list.
-                    GetGrp.Text = pickOfGrp.Items[pickOfGrp.SelectedIndex];
+                    if (pickOfGrp.SelectedIndex != -1)
+                        GetGrp.Text = pickOfGrp.Items[pickOfGrp.SelectedIndex];
                 }
             }
             catch (Exception er) {
