@@ -248,14 +248,12 @@ namespace SmartAccount
             try
             {
                 // App.isRunning is shared across pages and blocks a second Credit or Debit tap.
-                // DO_OP is not awaited, so the flag clears at its first await, not when saving
-                // ends.
+                // DO_OP clears the flag when saving ends.
                 if (App.isRunning)
                     return;
                 App.isRunning = true;
                 radio = true;
                 DO_OP();
-                App.isRunning = false;
             }
             catch (Exception ex)
             {
@@ -272,7 +270,6 @@ namespace SmartAccount
                 App.isRunning = true;
                 radio = false;
                 DO_OP();
-                App.isRunning = false;
             }
             catch (Exception ex)
             {
@@ -498,6 +495,10 @@ private async void DO_OP()
                 _isBusy.IsVisible = false;
                 await DisplayAlert(App._resourceApp.GetString("error"), ex.Message, App._resourceApp.GetString("ok"));
 
+            }
+            finally
+            {
+                App.isRunning = false;
             }
         }
 
