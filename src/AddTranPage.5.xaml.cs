@@ -243,14 +243,13 @@ namespace SmartAccount
                 }
                 else
                 {
-                    // Max throws on an empty sequence, so this needs at least one stored
-                    // transaction.
-                    MaxTranCodeInTable = App.DB.GetxTranAccount().Max(v => v.TranCode);
+                    // With no stored transaction the highest code is 0.
+                    MaxTranCodeInTable = App.DB.GetxTranAccount().Select(v => v.TranCode).DefaultIfEmpty().Max();
                 }
             }
             else
             {
-                MaxTranCodeInTable = App.DB.GetxTranAccount().Max(v => v.TranCode);
+                MaxTranCodeInTable = App.DB.GetxTranAccount().Select(v => v.TranCode).DefaultIfEmpty().Max();
             }
             _DatePicker.Format = DateTimeConverter.dateFormat();
             if (type == "O")
