@@ -349,7 +349,10 @@ namespace SmartAccount
                 // Outside basic mode the balance is taken from user 1's account.
                 Account _CurrAcc0TR = await new SARepository<Account>(App.Database).GetAsync(a => a.CurrencyId == CurrencyId && a.UserId == _TrUser.Id);
                 CurrentAccTR = _CurrAcc0TR;
-                _AccBalance = CurrentAccTR.AccBalance;
+                if (CurrentAccTR != null)
+                {
+                    _AccBalance = CurrentAccTR.AccBalance;
+                }
             }
 
             Account _AccCurBalance = await new SARepository<Account>(App.Database).GetAsync(a => a.CurrencyId == CurrencyId && a.UserId == _CurrUser0.Id);
@@ -361,7 +364,7 @@ namespace SmartAccount
             // The suggestions hide contacts with Id 1 or 2 and any with a non-zero Owner. When no
             // remaining name contains the typed text (case-insensitive), the list is hidden and
             // nothing else is done.
-            var comparer = _CurrUser0List?.Where(c => c.Id != 1 && c.Id != 2 && c.Owner == 0).Where(a => a.Name.ToLower().Contains(e.NewTextValue.ToLower())).Count() == 0;
+            var comparer = (_CurrUser0List?.Where(c => c.Id != 1 && c.Id != 2 && c.Owner == 0).Where(a => a.Name.ToLower().Contains(e.NewTextValue.ToLower())).Count() ?? 0) == 0;
 
             if (comparer)
             {
@@ -546,6 +549,7 @@ namespace SmartAccount
                     {
                         Settings.DefCurrency = _AccTapeList[0].CurName;
                         this.BtnPkrCUR.Text = Settings.DefCurrency;
+                        CUR0 = CUR0 ?? _AccTapeList[0];
                     }
 
                     CurrencyId = CUR0.Id;
