@@ -59,6 +59,8 @@ namespace SmartAccount
         }
         async void CheckTrBalance(Account acc)
         {
+            try
+            {
             var c= await new SARepository<Transaction>(App.Database).GetALLWhereAsync(t=>t.CurrencyId==currency.Id&&t.UserId==_TrUser.Id);
             var list = c;
             // The treasury balance is debits minus credits, the opposite sign of a user balance.
@@ -71,6 +73,11 @@ namespace SmartAccount
                 await new SARepository<Account>(App.Database).UpdateAsync(acc);
                 _TrBal.Text = App._resourceApp.GetString("Treasury") + " :  " + String.Format(App.AmtFormat, acc.AccBalance) + " " + _Desc;
 
+            }
+            }
+            catch (Exception ex)
+            {
+                await DisplayAlert(App._resourceApp.GetString("error"), ex.Message, App._resourceApp.GetString("ok"));
             }
         }
         async void tr_update()
@@ -197,7 +204,6 @@ namespace SmartAccount
                             {
                                 if (_User != null)
                                 {
-                                    Task checkTask;
                                     var c = await new SARepository<Account>(App.Database).GetAsync(a => a.CurrencyId == currency.Id && a.UserId == _User.Id);
                                     CurrentAcc = c;
                                     if (CurrentAcc.AccBalance < 0)
@@ -215,9 +221,9 @@ namespace SmartAccount
                                     CurrentAccTR = res;
                                     _TrBal.Text = App._resourceApp.GetString("Treasury") + " :  " + String.Format(App.AmtFormat, CurrentAccTR.AccBalance) + " " + _Desc;
                                     // The treasury balance is rechecked against the stored
-                                    // transactions on a separate task. The label set just above
+                                    // transactions without blocking the page. The label set just above
                                     // may later be replaced by the corrected figure.
-                                    checkTask = Task.Factory.StartNew(() => CheckTrBalance(CurrentAccTR));
+                                    CheckTrBalance(CurrentAccTR);
                                 }
                                 
                             }
