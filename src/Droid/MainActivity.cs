@@ -208,10 +208,13 @@ namespace SmartAccount.Droid
                 Android.Net.Uri fileUri = data.Data;
                 if ((resultCode == Result.Ok) && (requestCode == 3) && (data != null))
                 {
-                    using (Stream stream1 = ContentResolver.OpenInputStream(fileUri))
+                    using (Stream source = ContentResolver.OpenInputStream(fileUri))
+                    using (Stream stream1 = new MemoryStream())
                     {
-                        // Stream.Length may throw for content streams that are not seekable. The
-                        // catch then ends the restore silently.
+                        // Content streams may not be seekable, so the data is buffered in memory
+                        // before its length is checked.
+                        source.CopyTo(stream1);
+                        stream1.Position = 0;
                         if (stream1.Length == 0)
                         {
                             await Xamarin.Forms.Application.Current.MainPage.DisplayAlert(App._resourceApp.GetString("error"), "No Data found", App._resourceApp.GetString("ok"));
@@ -374,22 +377,22 @@ namespace SmartAccount.Droid
         public const string SECONDARY_CHANNEL = "notification";
         public override void OnReceive(Context context, Intent intent)
         {
+            PowerManager.WakeLock wl = null;
             try
             {
                 PowerManager pm = (PowerManager)context.GetSystemService("power");
-                PowerManager.WakeLock wl =
+                wl =
                         pm.NewWakeLock(WakeLockFlags.Partial, "BackgroundReceiver");
                 // A partial wake lock keeps the CPU running while files are copied and the
-                // database is read. It is released only at the end of the try, so an exception
-                // leaves it held.
+                // database is read. The finally block releases it if it is still held, so an
+                // exception does not leave it held.
                 wl.Acquire();
                 {
                     
 
                     // SERNO holds the highest voucher number seen, so zero means there are no
                     // transactions and nothing is backed up or reminded. int.Parse throws on an
-                    // empty or missing value, and the outer catch then swallows it, leaving the
-                    // wake lock unreleased.
+                    // empty or missing value, and the outer catch then swallows it.
                     if (int.Parse(Setting.Settings.SERNO) != 0)
                     {
                         NotificationManager notificationManager1 = Android.App.Application.Context.GetSystemService(SECONDARY_CHANNEL) as NotificationManager;
@@ -543,6 +546,13 @@ namespace SmartAccount.Droid
                 }
             }
                 catch { }
+            finally
+            {
+                if (wl != null && wl.IsHeld)
+                {
+                    wl.Release();
+                }
+            }
         }
     }
 }

@@ -9,7 +9,7 @@ namespace Android.Content
     {
         public Stream OpenInputStream(Android.Net.Uri uri)
         {
-            return Open(uri, FileMode.Open, FileAccess.Read);
+            return new Android.Runtime.InputStreamInvoker(Open(uri, FileMode.Open, FileAccess.Read));
         }
 
         /// <summary>Mode "r" reads; a mode with "w" writes the file from its start, made if

@@ -1,5 +1,5 @@
 // Stand-in for Android.OS.PowerManager: the app is not exempted from battery optimisation (so it
-// asks on each start, as on a new phone); wake locks do nothing.
+// asks on each start, as on a new phone); wake locks only track whether they are held.
 namespace Android.OS
 {
     public class PowerManager
@@ -16,12 +16,16 @@ namespace Android.OS
 
         public class WakeLock
         {
+            public bool IsHeld { get; private set; }
+
             public void Acquire()
             {
+                IsHeld = true;
             }
 
             public void Release()
             {
+                IsHeld = false;
             }
         }
     }
