@@ -71,10 +71,6 @@ namespace SmartAccount.Models
                             // Positive means credits exceed debits: credits 500 and debits 200
                             // give 300, stored as a credit of 300.
                             Decimal TrAmnt = checkTrans.Sum(item => item.Credit) - checkTrans.Sum(item => item.Debit);
-                            // Old rows are deleted before the new entry exists; a failure after
-                            // this point loses the balance, with only checkTrans in memory.
-                            await new SARepository<Transaction>(App.Database).DelEntyAsync(tr => tr.UserId == cItem.Id && tr.CurrencyId == currency.Id);
-
                             Transaction _Transaction = new Transaction();
                             // The voucher number is the stored serial plus one; a non-numeric
                             // SERNO throws here before any counter change.
@@ -137,6 +133,11 @@ namespace SmartAccount.Models
 
                             Type.Transactions.Add(_Transaction);
                             await new SARepository<TranType>(App.Database).UpdateWithChildAsync(Type);
+
+                            // Old rows are deleted only after the closing entry is stored; the
+                            // closing entry itself is kept by its Id.
+                            var closingId = _Transaction.Id;
+                            await new SARepository<Transaction>(App.Database).DelEntyAsync(tr => tr.UserId == cItem.Id && tr.CurrencyId == currency.Id && tr.Id != closingId);
 
 
                             await Application.Current.MainPage.DisplayAlert(CloseBal, App._resourceApp.GetString("Success"),
