@@ -60,7 +60,7 @@ namespace SmartAccount
                         // Text containing a dot is left unformatted, since "{0:#,#}" would round
                         // away the decimal part.
                         if (!args.NewTextValue.Contains("."))                        
-                            ((Entry)sender).Text = result ? string.Format("{0:#,#}", Convert.ToDecimal(args.NewTextValue)) : args.NewTextValue.Remove(args.NewTextValue.Length - 1);
+                            ((Entry)sender).Text = result ? string.Format("{0:#,#}", Convert.ToDecimal(args.NewTextValue)) : new string(args.NewTextValue.Where(x => Char.IsDigit(x) || x.Equals('.') || x.Equals(',')).ToArray());
                     }
                 }
                 else
@@ -75,7 +75,7 @@ namespace SmartAccount
                         }
 
                         bool result = args.NewTextValue.ToCharArray().All(x => Char.IsDigit(x) || x.Equals('.') || x.Equals(','));
-                        ((Entry)sender).Text = result ? string.Format("{0:#,#}", Convert.ToDecimal(args.NewTextValue)) : args.NewTextValue.Remove(args.NewTextValue.Length - 1);
+                        ((Entry)sender).Text = result ? string.Format("{0:#,#}", Convert.ToDecimal(args.NewTextValue)) : new string(args.NewTextValue.Where(x => Char.IsDigit(x) || x.Equals('.') || x.Equals(',')).ToArray());
                     }
                 }                
             }

@@ -77,6 +77,8 @@ namespace SmartAccount.Tests
             // Picking another contact leaves Ali's balance as it is.
             Run("type AccNameList Khal", "tap row 1 _ListView");
             Assert.Equal(100m, Balance(4));
+            // A pasted amount loses a stray letter, not its last digits.
+            Assert.Contains("_Amnt: \"1,200\"", Run("type _Amnt 1a200"));
         }
 
         [Fact]
