@@ -25,10 +25,9 @@ namespace SmartAccount
             // Empty or whitespace text is left as is.
             if (!string.IsNullOrWhiteSpace(args.NewTextValue))
             {
-                // Only the last character is dropped, so pasted text with a non-digit earlier
-                // keeps being trimmed as the handler re-runs on each change.
+                // Non-digit characters are removed wherever they appear, keeping every digit.
                 bool result = args.NewTextValue.ToCharArray().All(x => char.IsDigit(x));
-                ((Entry)sender).Text = result ? args.NewTextValue : args.NewTextValue.Remove(args.NewTextValue.Length - 1);
+                ((Entry)sender).Text = result ? args.NewTextValue : new string(args.NewTextValue.Where(x => char.IsDigit(x)).ToArray());
             }
         }
     }
