@@ -59,13 +59,13 @@ namespace SmartAccount
                     {
                         p1.Orientation = StackOrientation.Vertical;
                     }
-                    // The scroll box height follows the main display height, which is in pixels,
-                    // not layout units: half of it when ShadowRoot shows, else the full height
+                    // The scroll box height follows the main display height, converted from pixels
+                    // to layout units: half of it when ShadowRoot shows, else the full height
                     // plus 10.
                     if(ShadowRoot.IsVisible )
-                    BoxScrolling.HeightRequest = DeviceDisplay.MainDisplayInfo.Height / 2 ;
+                    BoxScrolling.HeightRequest = DeviceDisplay.MainDisplayInfo.Height / DeviceDisplay.MainDisplayInfo.Density / 2 ;
                     else
-                        BoxScrolling.HeightRequest = DeviceDisplay.MainDisplayInfo.Height+10;
+                        BoxScrolling.HeightRequest = DeviceDisplay.MainDisplayInfo.Height / DeviceDisplay.MainDisplayInfo.Density + 10;
                     
                 }
                 catch (Exception)
