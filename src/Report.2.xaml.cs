@@ -179,6 +179,7 @@ namespace SmartAccount
                     FTotal.Text = string.Empty;
                     FDebit.Text = string.Empty;
                     FCredit.Text = string.Empty;
+                    currentBal.Text = string.Empty;
 
                     if (lstDate.Count > 0)
                     {
@@ -227,7 +228,7 @@ namespace SmartAccount
                             _RepClass = null;
                             // The report snapshot stores the display strings rather than the
                             // decimals, so it must be built after all labels are set. When the
-                            // period is empty, _initbal holds the text from an earlier run.
+                            // period is empty, _initbal is blank.
                             _RepClass = new SmartAccount.Models.RepClass
                             {
                                 CurrGroup = currGroup.Text,
@@ -246,10 +247,10 @@ namespace SmartAccount
                     }
                     else
                     {
-                        // The group label is overwritten with the group at userGroup, so even an
-                        // "All" selection is replaced by that group's name, and the same index
-                        // rule as above applies.
-                        currGroup.Text = UsrGrp[userGroup - 1].Name;
+                        // The group label is overwritten with the group at userGroup unless "All"
+                        // is selected, and the same index rule as above applies.
+                        if (currGroup.Text != App._resourceApp.GetString("All"))
+                            currGroup.Text = UsrGrp[userGroup - 1].Name;
                         _RepClass = null;
                         _RepClass = new SmartAccount.Models.RepClass
                         {
