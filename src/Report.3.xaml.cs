@@ -155,11 +155,11 @@ namespace SmartAccount
                             {
                                 currentBal.IsVisible = false;
                                 FooterTotal.IsVisible = false;
+                                currentBal.Text = string.Empty;
                             }
                             // The summary is rebuilt from the label texts just set, so it holds
                             // formatted strings, not numbers; when the footer is hidden, debit,
-                            // credit and difference are empty and the opening balance keeps the
-                            // previous group's text.
+                            // credit, difference and opening balance are empty.
                             _RepClass = null;
                             _RepClass = new RepClass()
                             {
@@ -309,6 +309,7 @@ namespace SmartAccount
                             {
                                 currentBal.IsVisible = false;
                                 FooterTotal.IsVisible = false;
+                                currentBal.Text = string.Empty;
                             }
                             // Same snapshot as in Forward_Clicked; the export reads whatever this
                             // holds after the last navigation.
