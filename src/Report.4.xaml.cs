@@ -141,8 +141,9 @@ namespace SmartAccount
                         DescAmnt.Text = App._resourceApp.GetString("Credit") + " : ";
                     }
 
-                    // The footer fields are cleared first so an empty period saves empty totals
-                    // into the report settings, not values left from an earlier filter.
+                    // The footer fields and opening balance are cleared first so an empty period saves
+                    // empty totals into the report settings, not values left from an earlier filter.
+                    currentBal.Text = string.Empty;
                     FTotal.Text = string.Empty;
                     FDebit.Text = string.Empty;
                     FCredit.Text = string.Empty;
