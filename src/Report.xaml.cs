@@ -229,9 +229,10 @@ namespace SmartAccount
                     }
                     else
                     {
-                        // With no rows in range the footer is hidden. currentBal.Text keeps its
-                        // old value, and that value still goes into the summary.
+                        // With no rows in range the footer is hidden. currentBal.Text is cleared
+                        // so the summary gets an empty opening balance.
                         currentBal.IsVisible = false;
+                        currentBal.Text = string.Empty;
                         FooterTotal.IsVisible = false;
                     }
 
