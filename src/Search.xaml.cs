@@ -42,8 +42,10 @@ namespace SmartAccount
         }
         private void SearchBar_TextChanged(object sender, TextChangedEventArgs e)
         {
-            // Until the awaited load in OnAppearing finishes, _UserList is null: an empty box
-            // shows null, and any typed text throws when Where is called on it.
+            // Until the awaited load in OnAppearing finishes, _UserList is null and the list is
+            // left as it is.
+            if (_UserList == null)
+                return;
             if (string.IsNullOrEmpty(e.NewTextValue))
                 list.ItemsSource = _UserList;
             else list.ItemsSource = _UserList.Where(a => a.Name.ToLower().Contains(e.NewTextValue.ToLower()));
