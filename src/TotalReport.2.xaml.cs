@@ -88,9 +88,9 @@ namespace SmartAccount
                     var k = await AccList;
                     if (k != null)
                     {
-                        // With no accounts the method returns early, so the busy indicator stays
-                        // on.
-                        if (k.Count == 0) { return; }
+                        // With no accounts the method returns early after the busy indicator is
+                        // turned off.
+                        if (k.Count == 0) { _isBusy.IsRunning = false; _isBusy.IsVisible = false; return; }
                         _AccList = await new SARepository<Transaction>(App.Database).GetLastDate(k);
                         _CurrList = await CurrList;
                         if (string.IsNullOrEmpty(Setting.Settings.DefCurrency))
@@ -361,7 +361,7 @@ namespace SmartAccount
         private void sms_Clicked(object sender, EventArgs e)
         {
             int j = 0;
-            if (lst.Count <= 0)
+            if (lst == null || lst.Count <= 0)
             {
                 DisplayAlert("إرسال الأرصدة", " لاتوجدبيانات لإرسالها", "موافق");
                 return;
