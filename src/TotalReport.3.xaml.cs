@@ -78,8 +78,8 @@ public partial class TotalReport : ContentPage
 
                 HttpClient webClient = new AHttpClient("countTram");
                 HttpContent stringContent = new StringContent(JsonConvert.SerializeObject(new MRequest<string> { SearchText = searchStr, OrderBy = searchField + " desc" }));
-                var rslt = webClient.PostAsync(CrossSettings.Current.GetValueOrDefault("apiurl", "") + "/api/CallBack/GetSearchText", stringContent).Result;
-                string note = rslt.Content.ReadAsStringAsync().Result;
+                var rslt = await webClient.PostAsync(CrossSettings.Current.GetValueOrDefault("apiurl", "") + "/api/CallBack/GetSearchText", stringContent);
+                string note = await rslt.Content.ReadAsStringAsync();
 
                 TranListModel pageModel = httpAPI.GetList("SearchcountTram", "", 1, (List<BoxTran>)JsonConvert.DeserializeObject(note, (typeof(List<BoxTran>))));
                 _isBusy.IsVisible = false;
@@ -117,7 +117,7 @@ public partial class TotalReport : ContentPage
                 else
                 {
                     list.ItemsSource = ((MResponse<List<BoxTran>>)pageModel).Model.OrderByDescending(x => x.CreatedOn).ToList();
-                    _footer.IsVisible = false;
+                    _footer.IsVisible = true;
 
                     list.ScrollTo(((MResponse<List<BoxTran>>)pageModel).Model.OrderByDescending(x => x.CreatedOn).FirstOrDefault(), ScrollToPosition.End, true);
                 }
@@ -417,6 +417,7 @@ public partial class TotalReport : ContentPage
             else
             {
                 pickOfCUR.IsVisible = true;
+                pickOfCUR.Focus();
             }
 
         }
