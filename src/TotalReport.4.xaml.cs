@@ -57,7 +57,7 @@ namespace SmartAccount
                             if (_AccList != null && _CurrList != null)
                             {
 
-                                var curr = _CurrList.Where(a => a.CurName == Settings.DefCurrency).FirstOrDefault();
+                                var curr = _CurrList.Where(a => a.CurName == Settings.DefCurrency).FirstOrDefault() ?? _CurrList.FirstOrDefault();
 
                                 CurrId = curr.Id;
 
@@ -113,8 +113,8 @@ namespace SmartAccount
 
                                 };
 
-                                // The busy indicator is hidden only when loading reaches this
-                                // point.
+                                // The busy indicator is hidden here, and again whenever loading
+                                // ends by any other path.
                                 _isBusy.IsRunning = false;
                                 _isBusy.IsVisible = false;
 
@@ -134,6 +134,11 @@ namespace SmartAccount
               await  new SARepository<Transaction>(App.Database).DelEntyAsync(a => a.UserId == 0);
                 await App.Current.MainPage.DisplayAlert(App._resourceApp.GetString("error"), ex.Message,App._resourceApp.GetString("ok")); 
                 base.OnAppearing();
+            }
+            finally
+            {
+                _isBusy.IsRunning = false;
+                _isBusy.IsVisible = false;
             }
         }
 
