@@ -336,14 +336,25 @@ namespace SmartAccount
         {
             try
             {
-                // Decimal.Parse runs on the raw text. Text it cannot parse throws into the empty
-                // catch, and the list is not shown.
-                if (String.IsNullOrEmpty(_Amnt.Text) || Decimal.Parse(_Amnt.Text) == Decimal.Zero)
+                // Decimal.Parse runs on the text with Arabic-Indic digits turned into ASCII digits.
+                // Text it cannot parse throws into the empty catch, and the list is not shown.
+                string amt = String.IsNullOrEmpty(_Amnt.Text) ? _Amnt.Text : _Amnt.Text
+                    .Replace("٠", "0")
+                    .Replace("١", "1")
+                    .Replace("٢", "2")
+                    .Replace("٣", "3")
+                    .Replace("٤", "4")
+                    .Replace("٥", "5")
+                    .Replace("٦", "6")
+                    .Replace("٧", "7")
+                    .Replace("٨", "8")
+                    .Replace("٩", "9");
+                if (String.IsNullOrEmpty(amt) || Decimal.Parse(amt) == Decimal.Zero)
                 {
                     _Amnt.Focus();
                     await DisplayAlert(App._resourceApp.GetString("Amount"), App._resourceApp.GetString("enAmount"), App._resourceApp.GetString("ok")); 
                 }
-                else if (!Setting.Settings.IsBasic && _CurrenBal - Decimal.Parse(_Amnt.Text) < decimal.Zero)
+                else if (!Setting.Settings.IsBasic && _CurrenBal - Decimal.Parse(amt) < decimal.Zero)
                 {
                     _Amnt.Focus();
                     await DisplayAlert(App._resourceApp.GetString("Bal"), App._resourceApp.GetString("_balance") + _Name.Text + App._resourceApp.GetString("Notsuf"), App._resourceApp.GetString("ok"));

@@ -156,6 +156,9 @@ namespace SmartAccount.Tests
             var got = Rows(4).Single();
             Assert.Equal((25m, 4, 25m, 3), (sent.Debit, sent.To, got.Credit, got.From));
             Assert.Equal(sent.VoucherNo, got.VoucherNo);
+            // An amount in Arabic-Indic digits opens the recipient list too.
+            Run("tap Transfer", "type _Amnt ٥", "tap Search", "tap Sara", "answer OK");
+            Assert.Equal((-30m, 30m), (Balance(3), Balance(4)));
         }
 
         [Fact]
