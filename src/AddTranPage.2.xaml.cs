@@ -594,6 +594,10 @@ namespace SmartAccount
 				_isBusy.IsVisible = false;
 				await DisplayAlert(App._resourceApp.GetString("error"), ex.Message, App._resourceApp.GetString("ok"));
 			}
+			finally
+			{
+				App.isRunning = false;
+			}
 		}
 
 		/// <summary>

@@ -628,7 +628,7 @@ namespace SmartAccount
             try
             {
                 // App.isRunning is shared, so a Credit or Debit tap is ignored while another
-                // operation is still marked as running.
+                // operation is still marked as running. DO_OP clears it when saving ends.
                 if (App.isRunning)
                 {
                     return;
@@ -637,8 +637,6 @@ namespace SmartAccount
                 // radio tells DO_OP the direction of the entry: true for credit, false for debit.
                 radio = true;
                 DO_OP();
-   
-                App.isRunning = false;
             }
             catch (Exception ex)
             {
@@ -657,8 +655,6 @@ namespace SmartAccount
                 App.isRunning = true;
                 radio = false;
                 DO_OP();
-                
-                App.isRunning = false;
             }
             catch (Exception ex)
             {
