@@ -151,6 +151,7 @@ namespace SmartAccount
 					else
 					{
 						((global::Xamarin.Forms.VisualElement)this.currentBal).IsVisible = false;
+						this.currentBal.Text = string.Empty;
 						((global::Xamarin.Forms.VisualElement)this.FooterTotal).IsVisible = false;
 					}
 					// The snapshot copies the label texts after they are set, so the exported

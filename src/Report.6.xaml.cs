@@ -236,6 +236,7 @@ namespace SmartAccount
                     else
                     {
                         currentBal.IsVisible = false;
+                        currentBal.Text = string.Empty;
                         FooterTotal.IsVisible = false;
                     }
                     // sets RepClass 

@@ -322,6 +322,7 @@ namespace SmartAccount
                     else
                     {
                         currentBal.IsVisible = false;
+                        currentBal.Text = string.Empty;
                         FooterTotal.IsVisible = false;
                     }
 
