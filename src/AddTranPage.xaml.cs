@@ -349,7 +349,10 @@ namespace SmartAccount
                 // Outside basic mode the balance is taken from user 1's account.
                 Account _CurrAcc0TR = await new SARepository<Account>(App.Database).GetAsync(a => a.CurrencyId == CurrencyId && a.UserId == _TrUser.Id);
                 CurrentAccTR = _CurrAcc0TR;
-                _AccBalance = CurrentAccTR.AccBalance;
+                if (CurrentAccTR != null)
+                {
+                    _AccBalance = CurrentAccTR.AccBalance;
+                }
             }
 
             Account _AccCurBalance = await new SARepository<Account>(App.Database).GetAsync(a => a.CurrencyId == CurrencyId && a.UserId == _CurrUser0.Id);
@@ -361,7 +364,7 @@ namespace SmartAccount
             // The suggestions hide contacts with Id 1 or 2 and any with a non-zero Owner. When no
             // remaining name contains the typed text (case-insensitive), the list is hidden and
             // nothing else is done.
-            var comparer = _CurrUser0List?.Where(c => c.Id != 1 && c.Id != 2 && c.Owner == 0).Where(a => a.Name.ToLower().Contains(e.NewTextValue.ToLower())).Count() == 0;
+            var comparer = (_CurrUser0List?.Where(c => c.Id != 1 && c.Id != 2 && c.Owner == 0).Where(a => a.Name.ToLower().Contains(e.NewTextValue.ToLower())).Count() ?? 0) == 0;
 
             if (comparer)
             {
@@ -546,6 +549,7 @@ namespace SmartAccount
                     {
                         Settings.DefCurrency = _AccTapeList[0].CurName;
                         this.BtnPkrCUR.Text = Settings.DefCurrency;
+                        CUR0 = CUR0 ?? _AccTapeList[0];
                     }
 
                     CurrencyId = CUR0.Id;
@@ -624,7 +628,7 @@ namespace SmartAccount
             try
             {
                 // App.isRunning is shared, so a Credit or Debit tap is ignored while another
-                // operation is still marked as running.
+                // operation is still marked as running. DO_OP clears it when saving ends.
                 if (App.isRunning)
                 {
                     return;
@@ -633,8 +637,6 @@ namespace SmartAccount
                 // radio tells DO_OP the direction of the entry: true for credit, false for debit.
                 radio = true;
                 DO_OP();
-   
-                App.isRunning = false;
             }
             catch (Exception ex)
             {
@@ -653,8 +655,6 @@ namespace SmartAccount
                 App.isRunning = true;
                 radio = false;
                 DO_OP();
-                
-                App.isRunning = false;
             }
             catch (Exception ex)
             {

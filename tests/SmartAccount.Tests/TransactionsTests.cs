@@ -77,6 +77,8 @@ namespace SmartAccount.Tests
             // Picking another contact leaves Ali's balance as it is.
             Run("type AccNameList Khal", "tap row 1 _ListView");
             Assert.Equal(100m, Balance(4));
+            // A pasted amount loses a stray letter, not its last digits.
+            Assert.Contains("_Amnt: \"1,200\"", Run("type _Amnt 1a200"));
         }
 
         [Fact]
@@ -154,6 +156,9 @@ namespace SmartAccount.Tests
             var got = Rows(4).Single();
             Assert.Equal((25m, 4, 25m, 3), (sent.Debit, sent.To, got.Credit, got.From));
             Assert.Equal(sent.VoucherNo, got.VoucherNo);
+            // An amount in Arabic-Indic digits opens the recipient list too.
+            Run("tap Transfer", "type _Amnt ٥", "tap Search", "tap Sara", "answer OK");
+            Assert.Equal((-30m, 30m), (Balance(3), Balance(4)));
         }
 
         [Fact]
