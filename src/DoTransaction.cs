@@ -1,8 +1,0 @@
-using Xamarin.Forms;
-
-namespace SmartAccount
-{
-    public partial class DoTransaction : ContentPage
-    {
-    }
-}
