@@ -103,17 +103,17 @@ namespace SmartAccount
                     if (exist)
                     {
                         string[] Items = { App._resourceApp.GetString("Browse"), App._resourceApp.GetString("Del"), App._resourceApp.GetString("Camera"), App._resourceApp.GetString("_Phone") };
-                        List<f<string>> MyFields = new List<f<string>>();
+                        List<PickerItem<string>> MyFields = new List<PickerItem<string>>();
                         foreach (string o in Items)
-                            MyFields.Add(new f<string>(o));
+                            MyFields.Add(new PickerItem<string>(o));
                         pickOfFiles.ItemsSource = MyFields;
                     }
                     else
                     {
                         string[] Items = { App._resourceApp.GetString("Camera"), App._resourceApp.GetString("_Phone") };
-                        List<f<string>> MyFields = new List<f<string>>();
+                        List<PickerItem<string>> MyFields = new List<PickerItem<string>>();
                         foreach (string o in Items)
-                            MyFields.Add(new f<string>(o));
+                            MyFields.Add(new PickerItem<string>(o));
                         pickOfFiles.ItemsSource = MyFields;
                     }
                     // The picker is never shown itself. It is made visible just long enough to

@@ -92,7 +92,7 @@ namespace SmartAccount
                                                       App._resourceApp.GetString("_Phone") };
                         var SpeciliatiesPickerData = new List<object>();
                         foreach (string p in BrowsingName)
-                            SpeciliatiesPickerData.Add(new f<string>(p));
+                            SpeciliatiesPickerData.Add(new PickerItem<string>(p));
                         pickOfFiles.ItemsSource = SpeciliatiesPickerData;
                         pickOfFiles.Focus();
                     }
@@ -102,7 +102,7 @@ namespace SmartAccount
                                              App._resourceApp.GetString("_Phone") };
                         var SpeciliatiesPickerData = new List<object>();
                         foreach (string p in BrowsingName)
-                            SpeciliatiesPickerData.Add(new f<string>(p));
+                            SpeciliatiesPickerData.Add(new PickerItem<string>(p));
                         pickOfFiles.ItemsSource = SpeciliatiesPickerData;
                         pickOfFiles.Focus();
                     }

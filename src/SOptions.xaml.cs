@@ -399,7 +399,7 @@ namespace SmartAccount
                     {
                         // Keeps only the part of the path after "Backup/" (7 characters). A path
                         // without it gives IndexOf -1, and the substring then starts at index 6.
-                        fileList.Add(new f<string>(bb.Substring(bb.IndexOf("Backup/") + 7)));
+                        fileList.Add(new PickerItem<string>(bb.Substring(bb.IndexOf("Backup/") + 7)));
                     }
                     pickOfFiles.ItemsSource = null;
                     // The list is reversed so the last listed file comes first; Focus opens the

@@ -8,7 +8,7 @@ namespace SmartAccount {
     /// </summary>
     public partial class TotalReport : global::Xamarin.Forms.ContentPage {
         
-        private sealed partial class fi {
+        private sealed partial class AccountTemplate {
             
             /// <summary>
             /// Builds a new visual tree on each call, so every list cell gets its own grid and

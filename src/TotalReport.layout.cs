@@ -287,7 +287,7 @@ namespace SmartAccount
             };
             list.ItemSelected += list_ItemSelected;
             list.ItemTapped += List_ItemTapped;
-            list.ItemTemplate = new DataTemplate(new fi().LoadDataTemplate);
+            list.ItemTemplate = new DataTemplate(new AccountTemplate().LoadDataTemplate);
             bodyStack.Children.Add(list);
 
             _footer = new Grid

@@ -3,9 +3,9 @@ namespace SmartAccount
     /// <summary>
     /// A picker item shown through its name.
     /// </summary>
-    public class f<T>
+    public class PickerItem<T>
     {
-        public f(T value)
+        public PickerItem(T value)
         {
             name = value;
         }
