@@ -30,8 +30,7 @@ namespace SmartAccount
 				{
 					try
 					{
-						var BftUserTransactions = await new SARepository<Account>(App.Database).GetAsync(a => a.CurrencyId == CurrencyId && a.UserId == BftUser.Id);
-						var xacc = BftUserTransactions;
+						var xacc = await new SARepository<Account>(App.Database).GetAsync(a => a.CurrencyId == CurrencyId && a.UserId == BftUser.Id);
 
 						if (transactionList?.Count != 0)
 						{
@@ -691,8 +690,7 @@ namespace SmartAccount
 
 		private async void CheckTrBalance(Account acc)
 		{
-			var z = await new SARepository<Transaction>(App.Database).GetALLWhereAsync(t => t.CurrencyId == acc.CurrencyId && t.UserId == _TrUser.Id);
-			List<Transaction> x = z;
+			List<Transaction> x = await new SARepository<Transaction>(App.Database).GetALLWhereAsync(t => t.CurrencyId == acc.CurrencyId && t.UserId == _TrUser.Id);
 			// The counterparty's balance is the sign-flipped credit minus debit of its own rows.
 			// For example, credits 100 and debits 30 give -70.
 			decimal TrAmnt = (-1) * (x.Sum(item => item.Credit) - x.Sum(item => item.Debit));

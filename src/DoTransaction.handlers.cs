@@ -61,8 +61,7 @@ namespace SmartAccount
         {
             try
             {
-            var c= await new SARepository<Transaction>(App.Database).GetALLWhereAsync(t=>t.CurrencyId==currency.Id&&t.UserId==_TrUser.Id);
-            var list = c;
+            var list = await new SARepository<Transaction>(App.Database).GetALLWhereAsync(t=>t.CurrencyId==currency.Id&&t.UserId==_TrUser.Id);
             // The treasury balance is debits minus credits, the opposite sign of a user balance.
             // For example, credits of 100 and debits of 250 give 150. Additions debit the treasury
             // and withdrawals credit it, so this matches the running updates made in Add_Clicked.
@@ -333,8 +332,7 @@ namespace SmartAccount
                             {
                                 try
                                 {
-                                    var b = await new SARepository<Account>(App.Database).GetAsync(a => a.CurrencyId == currency.Id && a.UserId == BftUser.Id);
-                                    var acc1 = b;
+                                    var acc1 = await new SARepository<Account>(App.Database).GetAsync(a => a.CurrencyId == currency.Id && a.UserId == BftUser.Id);
                                     if (_User.Transactions.Count != 0)
                                     {
                                         check = true;
