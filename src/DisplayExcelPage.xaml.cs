@@ -167,9 +167,8 @@ namespace SmartAccount
             Settings.DefTRTYPE = pickOfTrType.SelectedIndex.ToString();
         }
         /// <summary>
-        /// Applies the saved default currency. When no default is saved, the first currency is used
-        /// and saved. If a saved name matches no currency, DefaultCurrency is null, and the
-        /// exception is shown as an error alert with CurrencyId left unchanged.
+        /// Applies the saved default currency. When no default is saved, or the saved name matches
+        /// no currency, the first currency is used and saved.
         /// </summary>
         async void GetData()
         {
@@ -183,7 +182,7 @@ namespace SmartAccount
                 {
                     BtnPkrCUR.Text = Settings.DefCurrency;
                     var DefaultCurrency = _AccTapeList.Where(c => c.CurName  == Settings.DefCurrency).FirstOrDefault();
-                    if (string.IsNullOrEmpty(Settings.DefCurrency))
+                    if (string.IsNullOrEmpty(Settings.DefCurrency) || DefaultCurrency == null)
                     {
                         Settings.DefCurrency = _AccTapeList[0].CurName;
                         BtnPkrCUR.Text = Settings.DefCurrency;

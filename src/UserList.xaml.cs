@@ -51,6 +51,8 @@ namespace SmartAccount
                 btnmoney.IsEnabled = false;
             }
             // Each charge broadcast reloads the screen so the cash balance shows the new amount.
+            // An earlier account page's subscription is dropped first, so only this page reloads.
+            MessagingCenter.Unsubscribe<App>((App)Application.Current, "OnChargeCreated");
             MessagingCenter.Subscribe<App>((App)Application.Current, "OnChargeCreated", (sender) =>
             {
                 RefreshList();
@@ -126,8 +128,8 @@ namespace SmartAccount
                 try
                 {
                     _SearchBar.Text = string.Empty;
-                    // isRunning is cleared only on failure or in OnAppearing, so taps made before
-                    // this page shows again are ignored.
+                    // isRunning is cleared on failure, when no account page opens, or in
+                    // OnAppearing, so taps made before this page shows again are ignored.
                     if (isRunning) { return; }
                     isRunning = true;
                     User usr = e.SelectedItem as User;
@@ -135,11 +137,13 @@ namespace SmartAccount
                     Currency _Curr = _AccTapeList.Where(a => a.CurName == Setting.Settings.DefCurrency).FirstOrDefault();
 
                     // Navigation happens only when CheckAccount returns a currency; a null result
-                    // leaves the user on this page.
+                    // leaves the user on this page and releases the flag.
                     Currency _prevcur = await OperationViewModel.CheckAccount(_Curr,_CurrUser,0);
 
                     if (_prevcur != null)
                         await Navigation.PushAsync(new DoTransaction(_prevcur,_CurrUser.Id));
+                    else
+                        isRunning = false;
                 }
 
                 catch(Exception ex) {
@@ -222,7 +226,11 @@ namespace SmartAccount
             if (Setting.Settings.Check == "NO")
             {
 
-                Currency Curr = _AccTapeList.Where(a => a.CurName == Setting.Settings.DefCurrency).FirstOrDefault();
+                // Before the currencies load, or with a default that names no currency, the tap
+                // does nothing.
+                Currency Curr = _AccTapeList?.Where(a => a.CurName == Setting.Settings.DefCurrency).FirstOrDefault();
+                if (Curr == null)
+                    return;
                 Currency _Curr = await new SARepository<Currency>(Database).GetWithChildAsync(Curr.Id);
                 try
                 {

@@ -18,7 +18,7 @@ namespace SmartAccount
         void _GetReminder(object sender, System.EventArgs e)
         {
             (BindingContext as VoucherViewModel).GetReminder = sender as ReminderPage;
-            (BindingContext as VoucherViewModel).DueDate = (BindingContext as VoucherViewModel).GetReminder._TranDate.ToString("yyyy/MM/dd");
+            (BindingContext as VoucherViewModel).DueDate = (BindingContext as VoucherViewModel).GetReminder._TranDate.ToString("yyyy/MM/dd", System.Globalization.CultureInfo.InvariantCulture);
         }
         async void Reminder_Clicked(object sender, System.EventArgs e)
         {

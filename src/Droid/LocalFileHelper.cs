@@ -137,7 +137,7 @@ namespace SmartAccount.Droid
                 return (checkDirectory);
 
             }
-            catch (Java.Lang.Exception Ex)
+            catch (Exception Ex)
             {
                 Application.Current.MainPage.DisplayAlert(MainActivity._resourceContainer.GetString("error"), Ex.Message, MainActivity._resourceContainer.GetString("ok"));
                 return null;
@@ -424,7 +424,7 @@ namespace SmartAccount.Droid
                 }
                 App.isRunning = false;
             }
-            catch (Java.Lang.Exception Ex)
+            catch (Exception Ex)
             {
                 await Application.Current.MainPage.DisplayAlert(MainActivity._resourceContainer.GetString("error"), Ex.Message, MainActivity._resourceContainer.GetString("ok"));
                 App.isRunning = false;

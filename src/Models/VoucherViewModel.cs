@@ -245,7 +245,7 @@ namespace SmartAccount.Models
             {
                 if (DateTime.Compare(result.Date.Date, DateTime.Now.Date) >= 0)
                 {
-                    DueDate = result.Date.ToString("yyyy/MM/dd");
+                    DueDate = result.Date.ToString("yyyy/MM/dd", System.Globalization.CultureInfo.InvariantCulture);
                 }
 
             }

@@ -28,8 +28,8 @@ namespace SmartAccount.Services
                 string targetFile = "";
                 string[] ext = { "xlsx", "xls" };
 
-                // The list is rebuilt on every call. A cancelled pick or a failed read returns an
-                // empty list rather than null, while the empty-file and wrong-extension paths
+                // The list is rebuilt on every call. A cancelled pick returns an empty list rather
+                // than null, while the empty-file and wrong-extension paths and a failed read
                 // return null.
                 DataList = new List<ExcelData>();
                 var targetPath = DependencyService.Get<ISALocHelper>().GetPath("drive");
@@ -124,7 +124,7 @@ namespace SmartAccount.Services
                                             // A cell with no date value formats as "0001/01/01",
                                             // which IsDateTime rejects. Such rows count as header
                                             // rows.
-                                            if (!ExcelHelper.IsDateTime(sheet.Range.Rows[j].CellList[0]?.DateTimeValue.ToString("yyyy/MM/dd")))
+                                            if (!ExcelHelper.IsDateTime(sheet.Range.Rows[j].CellList[0]?.DateTimeValue.ToString("yyyy/MM/dd", CultureInfo.InvariantCulture)))
                                             {
                                                 if (!lastdate)
                                                     index = 1 + index;
@@ -148,7 +148,7 @@ namespace SmartAccount.Services
                                     {
                                         // Error positions are 1-based row and column numbers, as
                                         // the user sees them in the spreadsheet.
-                                        if (string.IsNullOrEmpty(sheet.Range.Rows[i].CellList[0].DateTimeValue.ToString("yyyy/MM/dd")) || !ExcelHelper.IsDateTime(sheet.Range.Rows[i].CellList[0].DateTimeValue.ToString("yyyy/MM/dd")))
+                                        if (string.IsNullOrEmpty(sheet.Range.Rows[i].CellList[0].DateTimeValue.ToString("yyyy/MM/dd", CultureInfo.InvariantCulture)) || !ExcelHelper.IsDateTime(sheet.Range.Rows[i].CellList[0].DateTimeValue.ToString("yyyy/MM/dd", CultureInfo.InvariantCulture)))
                                         {
                                             str.Append(string.Format("({0},1) Date Error", i + 1));
                                         }
@@ -171,11 +171,11 @@ namespace SmartAccount.Services
                                         // so the caller can show each problem next to its row.
                                         // An empty debit or credit cell reads as 0. Amount throws
                                         // on a non-numeric debit or credit cell. The surrounding
-                                        // catch then ends the scan, and only the rows gathered so
-                                        // far are returned.
+                                        // catch then ends the scan, shows the error and returns
+                                        // null, so no part of the sheet is imported.
                                         DataList.Add(new ExcelData
                                         {
-                                            Date = sheet.Range.Rows[i].CellList[0]?.DateTimeValue.ToString("yyyy/MM/dd"),
+                                            Date = sheet.Range.Rows[i].CellList[0]?.DateTimeValue.ToString("yyyy/MM/dd", CultureInfo.InvariantCulture),
                                             Phone = sheet.Range.Rows[i].CellList[1]?.Value?.Replace("+", "00"),
                                             Debit = Amount(sheet.Range.Rows[i].CellList[2]?.NumberText),
                                             Credit = Amount(sheet.Range.Rows[i]?.CellList[3]?.NumberText),
@@ -198,8 +198,10 @@ namespace SmartAccount.Services
                         }
                     }
                 }
-                catch
+                catch (Exception ex)
                 {
+                    await Application.Current.MainPage.DisplayAlert(App._resourceApp.GetString("error"), ex.Message, App._resourceApp.GetString("ok"));
+                    return null;
                 }
 
                 return DataList;

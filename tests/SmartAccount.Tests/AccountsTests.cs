@@ -97,7 +97,11 @@ namespace SmartAccount.Tests
             Assert.Contains("row 1: Ali | 777", Screen);
             Run("type _SearchBar om");
             Assert.Contains("row 1: Omar | 888", Screen);
-            Run("type _SearchBar", "pick pickOfCUR USD", "tap Ali");
+            // With a default that names no currency a tap opens nothing, and the next tap still counts.
+            Settings.DefCurrency = "EUR";
+            Run("type _SearchBar", "tap Ali");
+            Assert.DoesNotContain("== DoTransaction ==", Screen);
+            Run("pick pickOfCUR USD", "tap Ali");
             Assert.Contains("== DoTransaction ==", Screen);
             Assert.Contains("label _TrBal: Ali # US Dollar", Screen);
         }
@@ -206,7 +210,11 @@ namespace SmartAccount.Tests
             }
             // The fund balance of the account list is that of the default currency.
             Accounts();
-            Run("tap btnmoney", "type _Amnt 50", "tap btn2", "answer OK");
+            // A default that names no currency: the charge tap does nothing until one is picked.
+            Settings.DefCurrency = "EUR";
+            Run("tap btnmoney");
+            Assert.DoesNotContain("popup ChargeTr", Screen);
+            Run("pick pickOfCUR SAR", "tap btnmoney", "type _Amnt 50", "tap btn2", "answer OK");
             Assert.Contains("label _TrBal: 50.00", Screen);
         }
 

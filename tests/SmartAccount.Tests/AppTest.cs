@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -53,6 +54,21 @@ namespace SmartAccount.Tests
                 Assert.DoesNotContain("* crash:", Screen);
             }
             return Screen;
+        }
+
+        /// <summary>Runs steps on a device set to another region: its culture's date and number forms.</summary>
+        protected static void InRegion(string culture, Action steps)
+        {
+            var was = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo(culture);
+            try
+            {
+                steps();
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = was;
+            }
         }
 
         protected string DataFile(params string[] parts) => Path.Combine(new[] { Device, "data" }.Concat(parts).ToArray());

@@ -140,6 +140,8 @@ namespace SmartAccount.Tests
             int ali = Customer("Ali", "777", 5);
             Customer("Bob", "888");
             int bill = Customer("Bill", "888");
+            // A saved default currency that names none of the currencies gives way to the first.
+            Settings.DefCurrency = "EUR";
             var file = Workbook("in.xlsx",
                 new[] { "d:2024-03-01", "777", "n:0", "n:50", "paid" },
                 new[] { "d:2024-03-02", "888", "n:20", "n:0", "bought" },
@@ -189,8 +191,27 @@ namespace SmartAccount.Tests
             Assert.Contains("list: 1 rows", Screen);
             Assert.Contains("row 1: 2024/03/01 | 00777 | .00 | 10.00 | paid", Screen);
             Assert.Contains("Accounts not found(0)", Screen);
+
+            // A debit that is no number stops the import with its error; no row of that sheet is listed.
+            var typo = Workbook("typo.xlsx", new[] { "d:2024-03-05", "+777", "n:3", "", "fine" }, new[] { "d:2024-03-06", "+777", "ten", "", "typo" });
+            Run("tap Import from Excel", "file " + typo);
+            Assert.Contains("== alert: Error ==", Screen);
+            Run("answer OK");
+            Assert.DoesNotContain("fine", Screen);
+
             Run("tap Errors(1)");
             Assert.Contains("picker ErrorItems: (Errors) [(4,1) Date Error]", Screen);
+
+            // Dates are read alike on a device whose dates are not slash-separated.
+            InRegion("de-DE", () =>
+            {
+                Start();
+                Run("tap lbl8", "tap Import from Excel", "file " + file);
+                Assert.Contains("list: 1 rows", Screen);
+                Assert.Contains("row 1: 2024/03/01 | 00777", Screen);
+                Run("tap Errors(1)");
+                Assert.Contains("picker ErrorItems: (Errors) [(4,1) Date Error]", Screen);
+            });
         }
 
         [Fact]

@@ -238,6 +238,16 @@ namespace SmartAccount.Tests
             Run("type CustName Ali Hassan", "type _Note rent of May", "tap Share", "answer v1");
             var entry = Rows(3).Single(t => t.VoucherNo == 1);
             Assert.Equal(("Ali Hassan", "rent of May", 1), (entry.CustName, entry.VoucherDetails, entry.DocNo));
+
+            // The reminder's due date on the voucher is slash-separated on a device whose dates are not.
+            var due = DateTime.Today.AddDays(20);
+            InRegion("de-DE", () =>
+            {
+                Start();
+                Home("Accounts");
+                Run("tap Ali", "tap rent", "tap (shareTR.png)", "answer Share as PDF", "tap Reminder", "date _TDatePicker " + due.ToString("yyyy-MM-dd"), "tap btn");
+                Assert.Contains("label: " + due.ToString("yyyy'/'MM'/'dd"), Screen);
+            });
         }
 
         [Fact]
